@@ -59,7 +59,7 @@ public class BonusText : MonoBehaviour {
         return  Color.white;
     }
 
-    public void Appear (string _text, BonusTextKinds _kind, BonusTextColors _color) {
+    public void Appear (string _text, BonusTextKinds _kind = BonusTextKinds.btBonus, BonusTextColors _color = BonusTextColors.btcDefault) {
         Global.Log ("Appearing bonus text " + name + " text : " + text);
         gameObject.SetActiveRecursively (true);
         kind = _kind;

@@ -1,0 +1,152 @@
+// The start: the host's part of the game (what Unity and its scene files do). It registers the scenes and
+// prefabs, runs frames, feeds input from commands and prints what the screen shows.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UObject = UnityEngine.Object;
+
+public static partial class Program {
+	// Commands, one a line, from the file named on the command line or from redirected standard input.
+	// With none: loads into the main menu, shows it and ends.
+	public static void Main (string[] args){
+		string[] lines = args.Length > 0 ? File.ReadAllLines (args[0]) : Console.IsInputRedirected ? Console.In.ReadToEnd ().Split ('\n') : null;
+		Boot (null);
+		Exec ("wait 3");
+		if (lines == null){
+			Console.Write (Show ());
+			return;
+		}
+		foreach (string line in lines){
+			string l = line.Trim ();
+			if (l == "" || l.StartsWith ("#"))
+				continue;
+			Console.WriteLine ("> " + l);
+			Console.Write (Exec (l));
+		}
+	}
+
+	// A fresh engine with the game's scenes and prefabs, in its loading scene (no frame run yet).
+	// prefsFile: where PlayerPrefs keeps the progress (null: the engine's default file).
+	public static void Boot (string prefsFile){
+		Engine.Reset ();
+		if (prefsFile != null)
+			Engine.PrefsFile = prefsFile;
+		Engine.Seed (1);
+		Prefabs ();
+		Engine.RegisterScene ("loading", Loading);
+		Engine.RegisterScene ("newMenu", Menu);
+		foreach (string kind in new[] { "cross", "freestyle", "tutorial" }){
+			string k = kind;
+			Engine.RegisterScene (k, () => Track (k));
+		}
+		Engine.LoadLevel ("loading");
+	}
+
+	// One command; returns what it prints:
+	//   wait s | press b | hold b | release b | axis name v | mouse x y
+	//   click what | hover what   (an object's name, or the text its label shows)
+	//   move dx dy (the player's bike, all its bodies) | show
+	public static string Exec (string command){
+		string[] a = command.Trim ().Split ((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
+		string arg = a.Length > 1 ? a[1].Trim () : "";
+		string[] n = arg.Split ((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		switch (a.Length > 0 ? a[0] : ""){
+			case "wait": Engine.Run (F (arg)); return "";
+			case "press":
+				Engine.SetButton (arg, true);
+				Engine.Frame (1f / 60);
+				Engine.SetButton (arg, false);
+				return "";
+			case "hold": Engine.SetButton (arg, true); return "";
+			case "release": Engine.SetButton (arg, false); return "";
+			case "axis": Engine.SetAxis (n[0], F (n[1])); return "";
+			case "mouse": Engine.SetMouse (F (n[0]), F (n[1])); return "";
+			case "click":
+			case "hover":
+				GameObject g = Target (arg);
+				if (!g)
+					return "no object: " + arg + "\n";
+				if (a[0] == "click")
+					g.SendMessage ("OnClick", null, SendMessageOptions.DontRequireReceiver);
+				else
+					g.SendMessage ("OnHover", true, SendMessageOptions.DontRequireReceiver);
+				return "";
+			case "move": return Move (new Vector3 (F (n[0]), F (n[1]), 0));
+			case "show": return Show ();
+		}
+		return "unknown command: " + command + "\n";
+	}
+
+	// The current screen, the texts of the active labels, then the HUD's texts.
+	public static string Show (){
+		StringBuilder s = new StringBuilder ();
+		MenuControl m = Global.menuControl;
+		s.Append ("[" + (m ? m.curScreen.ToString () : "-") + " in " + Application.loadedLevelName + "]\n");
+		foreach (UILabel l in Labels ())
+			s.Append ("  " + Strip (l.text).Replace ("\n", " / ") + "\n");
+		List<string> hud = new List<string> ();
+		foreach (TextWithShadow t in UObject.FindObjectsOfType (typeof (TextWithShadow)))
+			if (t.text != "")
+				hud.Add (t.text);
+		if (hud.Count > 0)
+			s.Append ("  hud: " + string.Join (" | ", hud) + "\n");
+		return s.ToString ();
+	}
+
+	static float F (string s){ return float.Parse (s, CultureInfo.InvariantCulture); }
+
+	static string Strip (string text){ return Regex.Replace (text, @"\[([0-9a-fA-F]{6}|-)\]", ""); }
+
+	// labels on screen: active, enabled, not faded out, with a text
+	static List<UILabel> Labels (){
+		List<UILabel> r = new List<UILabel> ();
+		foreach (UILabel l in UObject.FindObjectsOfType (typeof (UILabel)))
+			if (l.enabled && l.color.a > 0.01f && l.text != "")
+				r.Add (l);
+		return r;
+	}
+
+	static bool Clickable (GameObject g){ return g.GetComponent<UIButtonMessage> () || g.GetComponent<UIAdvButton> (); }
+
+	// by name, else the button whose label shows the text (or its first line)
+	static GameObject Target (string what){
+		GameObject g = GameObject.Find (what), found = null;
+		if (g)
+			return g;
+		foreach (UILabel l in Labels ()){
+			string t = Strip (l.text);
+			if (!t.Equals (what, StringComparison.OrdinalIgnoreCase) && !t.Split ('\n')[0].Equals (what, StringComparison.OrdinalIgnoreCase))
+				continue;
+			g = l.gameObject;
+			Transform p = g.transform.parent;
+			if (!Clickable (g) && p && Clickable (p.gameObject))
+				g = p.gameObject;
+			if (Clickable (g))
+				return g;
+			if (!found)
+				found = g;
+		}
+		return found;
+	}
+
+	// the physics the stand-in leaves out: the bike's bodies (and the rider's, once thrown off) shift together
+	static string Move (Vector3 d){
+		MotoControl moto = Global.moto;
+		if (!moto)
+			return "no bike\n";
+		List<Rigidbody> bodies = new List<Rigidbody> (moto.bodyRoot.GetComponentsInChildren<Rigidbody> ());
+		if (Global.rider && !Global.rider.transform.parent)
+			bodies.AddRange (Global.rider.GetComponentsInChildren<Rigidbody> ());
+		Vector3[] from = new Vector3[bodies.Count];
+		for (int i = 0; i < from.Length; i++)
+			from[i] = bodies[i].position;
+		//parents first: a child already moved with its parent lands where it should
+		for (int i = 0; i < from.Length; i++)
+			bodies[i].position = from[i] + d;
+		return "";
+	}
+}
