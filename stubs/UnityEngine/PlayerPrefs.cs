@@ -6,7 +6,7 @@ using System.Text;
 
 namespace UnityEngine {
 	public static class PlayerPrefs {
-		internal static string file = "PlayerPrefs.txt";
+		internal static string file = "PlayerPrefs.prefs";
 		internal static Dictionary<string, object> data;
 		static bool dirty;
 
