@@ -10,22 +10,21 @@ using UnityEngine;
 using UObject = UnityEngine.Object;
 
 public static partial class Program {
-	// Commands, one a line, from the file named on the command line or from redirected standard input.
-	// With none: loads into the main menu, shows it and ends.
+	// Commands, one a line (# comments), from the file named on the command line or from redirected standard
+	// input, after loading into the main menu. With none: shows the main menu and ends.
 	public static void Main (string[] args){
-		string[] lines = args.Length > 0 ? File.ReadAllLines (args[0]) : Console.IsInputRedirected ? Console.In.ReadToEnd ().Split ('\n') : null;
+		string[] lines = args.Length > 0 ? File.ReadAllLines (args[0]) : Console.IsInputRedirected ? Console.In.ReadToEnd ().Split ('\n') : new string[0];
+		List<string> commands = new List<string> ();
+		foreach (string line in lines)
+			if (line.Trim () != "" && !line.Trim ().StartsWith ("#"))
+				commands.Add (line.Trim ());
 		Boot (null);
 		Exec ("wait 3");
-		if (lines == null){
+		if (commands.Count == 0)
 			Console.Write (Show ());
-			return;
-		}
-		foreach (string line in lines){
-			string l = line.Trim ();
-			if (l == "" || l.StartsWith ("#"))
-				continue;
-			Console.WriteLine ("> " + l);
-			Console.Write (Exec (l));
+		foreach (string c in commands){
+			Console.WriteLine ("> " + c);
+			Console.Write (Exec (c));
 		}
 	}
 
@@ -37,14 +36,19 @@ public static partial class Program {
 			Engine.PrefsFile = prefsFile;
 		Engine.Seed (1);
 		Prefabs ();
-		Engine.RegisterScene ("loading", Loading);
-		Engine.RegisterScene ("newMenu", Menu);
+		Scene ("loading", Loading);
+		Scene ("newMenu", Menu);
 		foreach (string kind in new[] { "cross", "freestyle", "tutorial" }){
 			string k = kind;
-			Engine.RegisterScene (k, () => Track (k));
+			Scene (k, () => Track (k));
 		}
 		Engine.LoadLevel ("loading");
 	}
+
+	// the scene loaded last
+	public static string SceneName { get; private set; }
+
+	static void Scene (string name, Action build){ Engine.RegisterScene (name, () => { SceneName = name; build (); }); }
 
 	// One command; returns what it prints:
 	//   wait s | press b | hold b | release b | axis name v | mouse x y
@@ -77,6 +81,7 @@ public static partial class Program {
 				return "";
 			case "move": return Move (new Vector3 (F (n[0]), F (n[1]), 0));
 			case "show": return Show ();
+			case "pos": { System.Func<Vector3,string> V = v => v.x.ToString("0.0") + "," + v.y.ToString("0.0"); return "bike " + V(Global.moto.bodyRoot.position) + " vel " + V(Global.moto.bodyRoot.velocity) + " root " + V(Global.moto.boneRoot.position) + " cam " + V(Camera.main.transform.position) + " start " + V(GameObject.Find ("StartPos").transform.position) + " lap " + Global.moto.curLap + " passed " + Global.moto.lapPassed + " crashed " + Global.moto.crashed + " t " + Time.time + "\n"; }
 		}
 		return "unknown command: " + command + "\n";
 	}
@@ -85,7 +90,7 @@ public static partial class Program {
 	public static string Show (){
 		StringBuilder s = new StringBuilder ();
 		MenuControl m = Global.menuControl;
-		s.Append ("[" + (m ? m.curScreen.ToString () : "-") + " in " + Application.loadedLevelName + "]\n");
+		s.Append ("[" + (m ? m.curScreen.ToString () : "-") + " in " + SceneName + "]\n");
 		foreach (UILabel l in Labels ())
 			s.Append ("  " + Strip (l.text).Replace ("\n", " / ") + "\n");
 		List<string> hud = new List<string> ();

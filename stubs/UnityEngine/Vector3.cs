@@ -59,6 +59,5 @@ namespace UnityEngine {
 		public static bool operator != (Vector3 a, Vector3 b){ return !(a == b); }
 		public override bool Equals (object o){ return o is Vector3 && this == (Vector3)o; }
 		public override int GetHashCode (){ return x.GetHashCode () ^ y.GetHashCode () << 2 ^ z.GetHashCode () >> 2; }
-		public override string ToString (){ return string.Format ("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
 	}
 }
