@@ -17,23 +17,23 @@ public static partial class Program {
 		};
 		riderPrefab = RiderPrefab ();
 		Engine.RegisterResource ("rider", RiderModel (null, false));
-		GameObject jet = Go ("Jet");
+		GameObject jet = Go ("");
 		jet.AddComponent<ParticleEmitter> ();
 		jet.AddComponent<AudioSource> ().clip = Clip ("nitro");
 		jet.AddComponent<Jet> ();
 		Engine.RegisterResource ("Jet", jet);
-		GameObject title = Go ("sideBarTitle");
+		GameObject title = Go ("");
 		Label (title, "lbText", "");
 		Engine.RegisterResource ("sideBarTitle", title);
 		foreach (string n in new[] { "sideBarTrack", "sideBartrick", "sideBarBike" }){
-			UIAdvButton b = Adv (null, n, "", "");
+			UIAdvButton b = Adv (null, "", "", "");
 			b.gameObject.AddComponent<UIDragPanelContents> ();
 			Sprite (b.gameObject, "spPic");
 			Sprite (b.gameObject, "spWin", false);
 			b.spSpinner = Sprite (b.gameObject, "spSpinner", false);
 			Engine.RegisterResource (n, b.gameObject);
 		}
-		TextWithShadow t = Txt (null, "bonusText");
+		TextWithShadow t = Txt (null, "");
 		t.gameObject.AddComponent<Tween> ();
 		BonusText bt = t.gameObject.AddComponent<BonusText> ();
 		bt.leftOffset = 300;

@@ -81,7 +81,6 @@ public static partial class Program {
 				return "";
 			case "move": return Move (new Vector3 (F (n[0]), F (n[1]), 0));
 			case "show": return Show ();
-			case "pos": { System.Func<Vector3,string> V = v => v.x.ToString("0.0") + "," + v.y.ToString("0.0"); return "bike " + V(Global.moto.bodyRoot.position) + " vel " + V(Global.moto.bodyRoot.velocity) + " root " + V(Global.moto.boneRoot.position) + " cam " + V(Camera.main.transform.position) + " start " + V(GameObject.Find ("StartPos").transform.position) + " lap " + Global.moto.curLap + " passed " + Global.moto.lapPassed + " crashed " + Global.moto.crashed + " t " + Time.time + "\n"; }
 		}
 		return "unknown command: " + command + "\n";
 	}
@@ -92,7 +91,7 @@ public static partial class Program {
 		MenuControl m = Global.menuControl;
 		s.Append ("[" + (m ? m.curScreen.ToString () : "-") + " in " + SceneName + "]\n");
 		foreach (UILabel l in Labels ())
-			s.Append ("  " + Strip (l.text).Replace ("\n", " / ") + "\n");
+			s.Append ("  " + string.Join (" / ", Strip (l.text).Split ('\n', StringSplitOptions.RemoveEmptyEntries)) + "\n");
 		List<string> hud = new List<string> ();
 		foreach (TextWithShadow t in UObject.FindObjectsOfType (typeof (TextWithShadow)))
 			if (t.text != "")
@@ -138,20 +137,30 @@ public static partial class Program {
 		return found;
 	}
 
-	// the physics the stand-in leaves out: the bike's bodies (and the rider's, once thrown off) shift together
+	// the physics the stand-in leaves out: the bike shifts by d and comes to rest there, its bodies back in
+	// their places on it (the joints' work); the rider's bodies, once thrown off, shift with it
 	static string Move (Vector3 d){
 		MotoControl moto = Global.moto;
 		if (!moto)
 			return "no bike\n";
 		List<Rigidbody> bodies = new List<Rigidbody> (moto.bodyRoot.GetComponentsInChildren<Rigidbody> ());
+		moto.bodyRoot.position += d;
+		foreach (Rigidbody b in bodies){
+			b.velocity = b.angularVelocity = Vector3.zero;
+			if (b == moto.bodyRoot)
+				continue;
+			string path = b.name;
+			for (Transform t = b.transform.parent; t != moto.transform; t = t.parent)
+				path = t.name + "/" + path;
+			Transform rest = Global.instance.curBike.transform.Find (path);
+			b.transform.localPosition = rest.localPosition;
+			b.transform.localRotation = rest.localRotation;
+		}
 		if (Global.rider && !Global.rider.transform.parent)
-			bodies.AddRange (Global.rider.GetComponentsInChildren<Rigidbody> ());
-		Vector3[] from = new Vector3[bodies.Count];
-		for (int i = 0; i < from.Length; i++)
-			from[i] = bodies[i].position;
-		//parents first: a child already moved with its parent lands where it should
-		for (int i = 0; i < from.Length; i++)
-			bodies[i].position = from[i] + d;
+			foreach (Rigidbody b in Global.rider.GetComponentsInChildren<Rigidbody> ()){
+				b.position += d;
+				b.velocity = b.angularVelocity = Vector3.zero;
+			}
 		return "";
 	}
 }

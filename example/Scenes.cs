@@ -116,7 +116,7 @@ public static partial class Program {
 		g.AddComponent<CameraControl> ();
 	}
 
-	static void Cursor (){ Sprite (null, "spCursor").gameObject.AddComponent<stlUICursor> (); }
+	static void UICursor (){ Sprite (null, "spCursor").gameObject.AddComponent<stlUICursor> (); }
 
 	static void Loading (){
 		GlobalObject ();
@@ -142,8 +142,10 @@ public static partial class Program {
 		GameObject rider = UObject.Instantiate (Resources.Load ("rider")) as GameObject;
 		rider.name = "rider";
 		m.riderHead = rider.transform.Find ("root_JNT/chest_JNT/neck_JNT");
-		Cursor ();
-		Sprite (Button (null, "butMute", null, mc), "Background").transform.parent.gameObject.AddComponent<UIImageButton> ();
+		UICursor ();
+		GameObject mute = Button (null, "butMute", null, mc);
+		mute.AddComponent<UIImageButton> ();
+		Sprite (mute, "Background");
 
 		Panel (out m.twSplash);
 		Panel (out m.twLogos);
@@ -222,14 +224,14 @@ public static partial class Program {
 		CloseAll ();
 	}
 
-	static Checkpoint Checkpoint (float x, GameObject parent = null){
+	static Checkpoint Cp (float x, GameObject parent = null){
 		GameObject g = Go ("", parent, x);
 		g.tag = "Checkpoint";
 		return g.AddComponent<Checkpoint> ();
 	}
 
 	static Checkpoint Task (float x, string task, string goal, string help){
-		Checkpoint c = Checkpoint (x);
+		Checkpoint c = Cp (x);
 		c.tutorialTask = task;
 		c.tutGoalText = goal;
 		c.tutHelpText = help;
@@ -245,7 +247,7 @@ public static partial class Program {
 		MainCamera (0, 2, -8);
 		Go ("guiCamera").AddComponent<Camera> ();
 		Go ("guiRoot");
-		Cursor ();
+		UICursor ();
 		m.fadeness = Go ("");
 		m.fadeness.AddComponent<Tween> ();
 		m.fadeness.AddComponent<UISprite> ();
@@ -270,15 +272,14 @@ public static partial class Program {
 		if (kind == "cross"){
 			TrackSection ts = sp.AddComponent<TrackSection> ();
 			ts.isNewLap = true;
-			ts.length = 30;
-			ts.jumpDist = 70;
-			Checkpoint (30);
-			Checkpoint (60);
-			Checkpoint (3, sp).isFinish = true;
+			ts.length = 50;
+			Cp (30);
+			Cp (60);
+			Cp (3, sp).isFinish = true;
 		}
 		if (free){
-			Checkpoint (50);
-			Checkpoint (100).isFinish = true;
+			Cp (50);
+			Cp (100).isFinish = true;
 			Go ("photoFlashes").AddComponent<ParticleSystem> ();
 		}
 		foreach (string n in "PartsSkid PartsDirt PartsDust PartsPieces PartsSmoke".Split (' '))
@@ -354,7 +355,7 @@ public static partial class Program {
 			Task (40, "Backflip", "Backflip", "Jump and lean back");
 			Task (80, "Combo", "Combo", "Land two tricks in one jump");
 			Task (120, "", "Nitro jump", "Press fire before the jump");
-			Checkpoint (160).isFinish = true;
+			Cp (160).isFinish = true;
 		}
 		CloseAll ();
 	}

@@ -1,0 +1,28 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// the engine stand-in is one static world: tests take turns
+[assembly: CollectionBehavior (DisableTestParallelization = true)]
+
+// The game as the example starts it, on a fresh progress file, driven by the example's commands.
+static class Game {
+	public static readonly string PrefsFile = Path.Combine (Path.GetTempPath (), "moto-tests.prefs");
+
+	// boots into the main menu; fresh: progress erased first
+	public static void Boot (bool fresh = true){
+		if (fresh)
+			File.Delete (PrefsFile);
+		Program.Boot (PrefsFile);
+		Program.Exec ("wait 3");
+	}
+
+	// runs the commands, returns what they print
+	public static string Run (params string[] commands){
+		string s = "";
+		foreach (string c in commands)
+			s += Program.Exec (c);
+		Assert.Empty (Engine.Errors);
+		return s;
+	}
+}
