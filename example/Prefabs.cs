@@ -87,7 +87,7 @@ public static partial class Program {
 		Mesh mesh = new Mesh ();
 		mesh.name = model;
 		mesh.vertices = new Vector3[4];
-		mesh.colors = new[] { new Color (1, 0, 0), new Color (0, 1, 0), Color.blue, Color.white };
+		mesh.colors = new[] { new Color (1, 0, 0), new Color (0, 1, 0), Color.blue, Color.black };
 		GameObject bm = Go (model);
 		BikeRoot (bm, mesh);
 		Engine.MakePrefab (bm);

@@ -308,6 +308,7 @@ public static partial class Program {
 		foreach (string n in new[] { "Low", "Med", "High" }){
 			Label (p, "but" + n, n).gameObject.AddComponent<UIButtonColor> ();
 			p.transform.Find ("but" + n).gameObject.AddComponent<UIButtonMessage> ().functionName = "butQ" + n;
+			p.transform.Find ("but" + n).GetComponent<UIButtonMessage> ().target = mc;
 		}
 		Label (Panel (out m.twChallenge), "lbChallengeText", "");
 		Label (Panel (out m.twFinishUp), "", "Finish");
