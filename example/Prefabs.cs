@@ -185,7 +185,7 @@ public static partial class Program {
 		GameObject g = Go ("");
 		foreach (string s in new[] { "R", "L" }){
 			float z = s == "R" ? -0.2f : 0.2f;
-			Go ("handPlace_" + s, g, -0.45f, 0.3f, z);
+			Go ("handPlace_" + s, g, -0.35f, 0.3f, z);
 			Go ("footPlace_" + s, g, 0, -0.7f, z);
 			Go ("handKneeTarget_" + s, g, 0, 0, z * 3);
 			Go ("legKneeTarget_" + s, g, -0.6f, -0.3f, z);
@@ -268,7 +268,7 @@ public static partial class Program {
 			Lv (g, "tutorial", "Tutorial", "tutorial", 0, 1, 1, false, "", new[] { 200, 0, 0 },
 				Ch ("Land a Can Can", 50, AchKinds.akTrick, 1, "Can Can"), Ch ("Land a 2 trick combo", 100, AchKinds.akCombo, 2),
 				Ch ("Finish in 3:00", 100, AchKinds.akTrackTime, -180)),
-			Lv (g, "cross", "Dusty Cross", "cross", 1, 2, 4, false, "level:Big Air, power, paint", new[] { 500, 300, 150 },
+			Lv (g, "cross", "Dusty Cross", "cross", 1, 2, 4, false, "level:Big Air, power, paint", new[] { 500, 300, 150, 0 },
 				Ch ("Finish in 2:00", 200, AchKinds.akTrackTime, -120), Ch ("Lead a lap", 150, AchKinds.akLeadLap, 0),
 				Ch ("Win without a crash", 300, AchKinds.akNoCrashWin, 0)),
 			Lv (g, "freestyle", "Big Air", "freestyle", 2, 3, 2, true, "bike:Viper 450, trick:Superman, nitro, armor", new[] { 1000, 400, 0 },

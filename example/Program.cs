@@ -137,14 +137,19 @@ public static partial class Program {
 		return found;
 	}
 
-	// the physics the stand-in leaves out: the bike shifts by d and comes to rest there, its bodies back in
-	// their places on it (the joints' work); the rider's bodies, once thrown off, shift with it
+	// the physics the stand-in leaves out: the bike shifts by d and comes to rest there, no lower than its rest
+	// height on the bike's (flat) ground, its bodies back in their places on it (the joints' work); the rider's
+	// bodies, once thrown off, shift with it
 	static string Move (Vector3 d){
 		MotoControl moto = Global.moto;
 		if (!moto)
 			return "no bike\n";
 		List<Rigidbody> bodies = new List<Rigidbody> (moto.bodyRoot.GetComponentsInChildren<Rigidbody> ());
-		moto.bodyRoot.position += d;
+		Vector3 p = moto.bodyRoot.position + d;
+		float restY = moto.transform.TransformPoint (Global.instance.curBike.transform.Find ("bodyRoot").localPosition).y;
+		moto.bodyRoot.position = new Vector3 (p.x, Mathf.Max (p.y, restY), p.z);
+		if (p.y <= restY && Vector3.Dot (moto.bodyRoot.transform.up, Vector3.up) > 0.85f)	// a bike not far from upright settles on both wheels
+			moto.bodyRoot.rotation = moto.transform.rotation * Global.instance.curBike.transform.Find ("bodyRoot").localRotation;
 		foreach (Rigidbody b in bodies){
 			b.velocity = b.angularVelocity = Vector3.zero;
 			if (b == moto.bodyRoot)

@@ -37,7 +37,9 @@ namespace UnityEngine {
 
 		public void Stop (){ playing = false; }
 
-		// played over the clip, leaving clip and isPlaying alone
-		public void PlayOneShot (AudioClip clip, float volumeScale = 1){}
+		// played over the clip, leaving clip and isPlaying alone; the host sees the last one
+		public AudioClip lastOneShot;
+
+		public void PlayOneShot (AudioClip clip, float volumeScale = 1){ lastOneShot = clip; }
 	}
 }

@@ -73,7 +73,7 @@ public class ReplayManager : MonoBehaviour
         replayKey.suspF.GetFrom(Global.moto.boneSuspFront);
         //Save wheels state
         replayKey.wheelBGround = Global.moto.wheelB.inTouch;
-        replayKey.wheelFGround = Global.moto.wheelB.inTouch;
+        replayKey.wheelFGround = Global.moto.wheelF.inTouch;
         //Save wheels angular speed
         replayKey.wheelBAngSpeed = Mathf.Deg2Rad * Global.moto.fakeWheelSpeed*Global.moto.targetSpeed;
         replayKey.wheelFAngSpeed = Global.moto.bodyWheelF.angularVelocity.magnitude;

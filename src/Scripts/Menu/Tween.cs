@@ -80,7 +80,7 @@ public class Tween : MonoBehaviour {
 
 	public void Close (){
 		Init ();
-		if (!gameObject.active)
+		if (!gameObject.active || closing)		//уже заезжает (HUD зовёт каждый кадр)
 			return;
 		MoveTo (openPos + offset, tweenTime);
 		closing = true;
@@ -159,7 +159,7 @@ public class Tween : MonoBehaviour {
 		foreach (UIWidget w in GetComponentsInChildren <UIWidget>()){
 			Color c = w.color;
 			if (alpha >= 1 || !full.ContainsKey (w))
-				full [w] = c.a;
+				full [w] = alpha >= 1 ? c.a : 1;	//впервые видна на гаснущей панели (копия): полная
 			c.a = full [w] * a;
 			w.color = c;
 		}

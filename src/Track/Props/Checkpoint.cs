@@ -52,6 +52,9 @@ public class Checkpoint : MonoBehaviour {
 
 	public void Finish (){
 		isActive = true;
+		Checkpoint last = Global.moto.curCheckpoint;
+		if (last && last.tutGoalText != "" && !last.done)
+			last.Done ();	//финиш закрывает последнее задание
 		Global.instance.FinishTrack ();
 	}
 

@@ -1,0 +1,400 @@
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Racing jobs 9-13 on Dusty Cross (2 laps, 4 racers; checkpoints at x 30 and 60, the finish 3 m before the start
+// line, which the track moves on 100 m a lap). The stand-in has no gravity, ground or joints: `move` lifts, lands and
+// carries the bike (the Move leaves it no lower than its rest on the ground), and in the air a touch of lean keeps
+// it level, or `move 0 0` puts its wheels back in their places as it turns.
+public class RaceTests {
+	static MotoControl M { get { return Global.moto; } }
+
+	// the track screen on fresh progress with the tutorial played, then Dusty Cross started as a player does
+	static string Race (){
+		File.WriteAllText (Game.PrefsFile, "opPlayedTutorial\ti\t1\n");
+		Game.Boot (false);
+		Game.Run ("click Play", "wait 0.5");
+		return Again ();
+	}
+
+	// from the track screen: the race, at the green light the bike set on the ground at x 5
+	static string Again (){
+		return Game.Run ("click Dusty Cross", "wait 0.5", "click Start race", "wait 4.5", "move 5 0", "wait 0.2");
+	}
+
+	static string Move (float dx, float dy = 0){ return string.Format (CultureInfo.InvariantCulture, "move {0} {1}", dx, dy); }
+
+	// a jump: up 3 m, the trick keys pressed, down again after `air` seconds; a touch of lean holds the bike level,
+	// its wheels put back in their places every 0.4 s
+	static string Jump (float air, params string[] keys){
+		Game.Run ("axis Horizontal 0.01", "move 5 3");
+		foreach (string k in keys)
+			Game.Run ("press " + k, "wait 0.05");
+		for (float t = 0.05f * keys.Length; t < air - 0.01f; t += 0.4f)
+			Game.Run (string.Format (CultureInfo.InvariantCulture, "wait {0}", Mathf.Min (0.4f, air - t)), "move 0 0");
+		return Game.Run ("move 3 -5", "wait 0.05", "axis Horizontal 0", "show");
+	}
+
+	// up 3 m, leaning back for some seconds, the wheels put back each tenth (the joints' work): 17.5 degrees a tenth
+	static void Turn (float seconds){
+		Game.Run ("move 0 3", "axis Horizontal -1");
+		for (float t = 0; t < seconds - 0.01f; t += 0.1f)
+			Game.Run (string.Format (CultureInfo.InvariantCulture, "wait {0}", Mathf.Min (0.1f, seconds - t)), "move 0 0");
+		Game.Run ("axis Horizontal 0");
+	}
+
+	// on through the checkpoints (30, 60) and the start line (100) to the finish line, 197 on lap 2
+	static string ToFinish (float finish = 197){
+		foreach (float x in new[] { 30f, 60, 90, 105, 165, 185, finish })
+			Game.Run (Move (x - M.bodyRoot.position.x), "wait 0.5");
+		return Game.Run ("wait 2", "show");
+	}
+
+	static Transform Cp (float x){
+		foreach (GameObject g in GameObject.FindGameObjectsWithTag ("Checkpoint"))
+			if (Mathf.Abs (g.transform.position.x - x) < 0.1f)
+				return g.transform;
+		return null;
+	}
+
+	// ---- 9. start a race
+
+	[Fact]
+	public void StartRaceLoadsTheTrackAndTheLightsUnlockTheControls (){
+		File.WriteAllText (Game.PrefsFile, "opPlayedTutorial\ti\t1\n");
+		Game.Boot (false);
+		Game.Run ("click Play", "wait 0.5", "click Bike", "wait 0.5", "click Color 1", "click Color 1", "click butMenuBack", "wait 0.5");
+		Game.Run ("click Dusty Cross", "wait 0.5", "click Start race", "wait 0.3");
+		Assert.Contains ("[msLoading in newMenu]\n  Loading...", Game.Run ("show"));
+		string s = Game.Run ("wait 1.2", "show");
+		Assert.Contains ("[msGame in cross]", s);
+		Assert.Contains ("  Dusty Cross\n  cross\n", s);
+		Assert.Contains ("hud: 0:00.00 | 1 of 2 | 0 | 1 of 1", s);
+		// the chosen bike in its paint at the start, tagged; the rider on it in the start animation
+		Assert.Equal ("Rookie 125", M.text);
+		Assert.Equal ("Player", M.gameObject.tag);
+		Assert.Equal (GameObject.Find ("StartPos").transform.position, M.transform.position);
+		Mesh mesh = (M.boneRoot.renderer as SkinnedMeshRenderer).sharedMesh;
+		Assert.Equal ("paintedMesh", mesh.name);
+		Assert.Equal (Global.instance.paintIndexes[3], mesh.colors[0]);
+		Assert.Equal (M.boneRoot, Global.rider.transform.parent);
+		Assert.True (Global.rider.anim.IsPlaying ("Start1"));
+		// gas and nitro before the green light do nothing
+		Game.Run ("axis Vertical 1", "press Fire1", "wait 1");
+		Assert.False (M.controlling);
+		Assert.Equal (0.5f, M.nitroAmount);
+		Assert.Equal (0f, M.rpm);
+		Assert.Equal (0f, M.trackTimer);
+		// the fifth light unlocks the controls, the intro goes, the timer runs
+		s = Game.Run ("axis Vertical 0", "wait 2", "show");
+		Assert.True (M.controlling);
+		Assert.True (GameObject.Find ("StartPos").GetComponent<StartPos> ().light5.active);
+		Assert.DoesNotContain ("Quality", s);
+		Assert.Contains ("hud: 0:00.9", s);
+	}
+
+	[Fact]
+	public void ARestartFromTheTrackStartsFast (){
+		Race ();
+		Assert.False (Global.instance.fastStart);
+		Game.Run ("click Pause", "wait 0.3", "click Restart", "wait 1.5");
+		Assert.True (Global.instance.fastStart);
+		Assert.True (M.controlling);	// at the second light, not the fourth
+		Assert.True (GameObject.Find ("StartPos").GetComponent<StartPos> ().light3.active);
+	}
+
+	// ---- 10. riding and HUD
+
+	[Fact]
+	public void ThrottleBrakeLeanAndNitroReachTheBike (){
+		Race ();
+		ConfigurableJoint back = M.bodyWheelB.GetComponent<ConfigurableJoint> (), front = M.bodyWheelF.GetComponent<ConfigurableJoint> ();
+		Game.Run ("axis Vertical 1", "wait 0.3");
+		Assert.Equal (JointDriveMode.Velocity, back.angularXDrive.mode);
+		Assert.Equal (M.motorPower, back.angularXDrive.maximumForce);
+		Assert.Equal (M.targetSpeed * Mathf.Deg2Rad, back.targetAngularVelocity.x, 3);
+		Assert.Equal (JointDriveMode.None, front.angularXDrive.mode);
+		Assert.True (M.rpm > 0.4f);
+		Assert.Contains (M.bodyRoot.GetComponentsInChildren<AudioSource> (), a => a.isPlaying && a.clip.name == "engineAcc");
+		Game.Run ("axis Vertical -1", "wait 0.3");
+		Assert.Equal (JointDriveMode.Velocity, front.angularXDrive.mode);
+		Assert.Equal (M.brakePower, front.angularXDrive.maximumForce);
+		Assert.True (M.rpm < 0.2f);
+		Assert.Contains (M.bodyRoot.GetComponentsInChildren<AudioSource> (), a => a.isPlaying && a.clip.name == "engineRelease");
+		Game.Run ("axis Vertical 0", "axis Horizontal -1", "wait 0.1", "axis Horizontal 0");
+		Assert.True (M.bodyRoot.centerOfMass.x > 0.05f);	// the weight goes back
+		// nitro spends the bar, fires the jet and whitens the screen; with the bar empty Fire1 does nothing
+		Game.Run ("move 0 0", "press Fire1", "wait 0.02");
+		Assert.True (M.inNitro);
+		Assert.True (M.GetComponentInChildren<Jet> ().isActive);
+		Assert.NotNull (GameObject.Find ("whitening"));
+		Game.Run ("wait 0.5", "move 0 0", "press Fire1", "wait 0.02");
+		Assert.Equal (0f, M.nitroAmount);
+		Assert.False (M.inNitro);
+		Assert.False (M.GetComponentInChildren<Jet> ().isActive);
+		Game.Run ("wait 1");
+		Assert.Equal (0f, GameObject.Find ("nitroBar").transform.localScale.x, 2);
+	}
+
+	[Fact]
+	public void TheHudShowsPlaceAndArrowsToARival (){
+		Race ();
+		ToFinish ();
+		// the next start: the first ride comes back as a rival
+		Game.Run ("click OK", "wait 1", "click Dusty Cross", "wait 0.5", "click Start race", "wait 4", "move 10 0", "wait 0.1");
+		string s = Game.Run ("show");
+		Assert.Contains ("1 of 2 | 0 | 1 of 2 |", s);	// lap, score, place
+		Assert.Contains ("| 10m", s);					// the rival 10 m behind
+		s = Game.Run ("wait 2", "show");
+		Assert.Equal (2, M.place);
+		Assert.Matches ("\\| 2 of 2 \\| .* \\| [1-9][0-9]+m", s);	// he leads, far ahead
+		Transform hud = GameObject.Find ("HUD").transform;
+		Assert.False (hud.Find ("arrowOppLeft").gameObject.active);
+		Assert.True (hud.Find ("arrowOppRight").gameObject.active);
+	}
+
+	// ---- 11. tricks and bonuses
+
+	[Fact]
+	public void ACanCanLandedScoresAndFillsTheNitro (){
+		Race ();
+		string s = Jump (0.85f, "Trick1");
+		Assert.Contains ("+ 700", s);
+		Assert.Contains ("Can Can | Perfect landing!", s);
+		Assert.Equal (700, M.score);	// 50 and a perfect landing's 20, times 10
+		Assert.Equal (1f, M.nitroAmount);
+		Assert.Equal (1, M.totalLandedTricks);
+	}
+
+	// Z, X, C are 1, 2, 3: a trick starts whose combo ends the keys, if the rider has learned it
+	[Theory]
+	[InlineData ("Trick1", "Can Can")]
+	[InlineData ("Trick2", "Nac Nac")]
+	[InlineData ("Trick3", null)]				// Nohander: not learned
+	[InlineData ("Trick1 Trick2", "Nac Nac")]	// 12 is Superman's, locked
+	[InlineData ("Trick2 Trick1", "Can Can")]
+	public void TrickKeysStartTheLearnedTrickTheirComboEnds (string keys, string trick){
+		Race ();
+		Game.Run ("axis Horizontal 0.01", "move 5 3");
+		foreach (string k in keys.Split (' '))
+			Game.Run ("press " + k, "wait 0.05");
+		Game.Run ("wait 0.2");
+		Assert.Equal (trick, M.curTrick != null ? M.curTrick.name : null);
+		Assert.Equal (trick != null, M.inTrick);
+	}
+
+	[Fact]
+	public void TrickKeysOnTheGroundStartNothing (){
+		Race ();
+		Game.Run ("press Trick1", "wait 0.3");
+		Assert.False (M.inTrick);
+	}
+
+	// landing in the trick's first half crashes; before 3/4 of it is a perfect landing
+	[Theory]
+	[InlineData (0.45f, true, 0)]
+	[InlineData (0.85f, false, 700)]
+	[InlineData (1.4f, false, 500)]
+	public void TheLandingTimeInATrick (float air, bool crash, int score){
+		Race ();
+		Jump (air, "Trick1");
+		Assert.Equal (crash, M.crashed);
+		Assert.Equal (score, M.score);
+	}
+
+	[Fact]
+	public void TwoTricksInOneJumpAreACombo (){
+		Race ();
+		// the second Can Can as the first one's animation ends
+		Game.Run ("axis Horizontal 0.01", "move 5 3", "press Trick1", "wait 0.5", "move 0 0", "wait 0.5", "move 0 0", "press Trick1");
+		string s = Game.Run ("wait 0.45", "move 0 0", "wait 0.4", "move 3 -5", "wait 0.05", "axis Horizontal 0", "show");
+		Assert.Contains ("2X Can Can | Perfect landing! | 2X PRO Combo!", s);
+		Assert.Equal (1400, M.score);	// 2 x 50, perfect 20, combo 20
+		Assert.Equal (2, M.totalLandedTricks);
+	}
+
+	[Fact]
+	public void FullNitroAtATrickSlowsTimeAndLandsANitroCombo (){
+		Race ();
+		Jump (0.85f, "Trick1");
+		Assert.Equal (1f, M.nitroAmount);
+		// nitro fired on the take-off, a Can Can and a Nac Nac
+		Game.Run ("wait 1", "axis Horizontal 0.01", "press Trick1", "wait 0.1", "press Fire1", "wait 0.03", "move 5 3", "wait 0.12", "move 0 0");
+		Assert.True (M.inNitroCombo);
+		Game.Run ("wait 0.6");
+		Assert.Equal (0.1f, Time.timeScale);	// the trick's moment
+		Assert.NotNull (GameObject.Find ("blackening"));
+		Game.Run ("wait 0.3", "press Trick2", "wait 1.2");
+		Assert.Equal (0.8f, Time.timeScale, 2);
+		string s = Game.Run ("move 3 -5", "wait 0.05", "show");
+		Assert.Contains ("Can Can | Nac Nac | Perfect landing! | Nitro Combo! | 2X PRO Combo!", s);
+		Assert.Equal (700 + 1700, M.score);
+		Assert.False (M.inNitroCombo);
+		Game.Run ("wait 0.6");
+		Assert.Equal (1f, Time.timeScale);
+	}
+
+	[Fact]
+	public void LeaningBackRoundInTheAirLandsABackflip (){
+		Race ();
+		Turn (2);
+		Assert.Contains ("Backflip", Game.Run ("show"));
+		Game.Run ("move 3 -5", "wait 0.05");
+		Assert.False (M.crashed);
+		Assert.Equal (1500, M.score);
+	}
+
+	[Theory]
+	[InlineData ("move 1 1", 9, "9m High jump", 140)]
+	[InlineData ("move 42 0", 1, "42m Long jump", 660)]
+	public void HighAndLongJumpsGiveBonuses (string step, int steps, string bonus, int score){
+		Race ();
+		Game.Run ("axis Horizontal 0.01", "move 1 1", "wait 0.05");
+		for (int i = 0; i < steps; i++)
+			Game.Run (step, "wait 0.05");
+		Assert.Contains (bonus, Game.Run ("show"));
+		Game.Run ("move 2 -20", "wait 0.05");
+		Assert.Equal (score, M.score);
+	}
+
+	// ---- 12. crash and respawn
+
+	[Fact]
+	public void ACrashReleasesTheRiderWhoRespawnsAtTheCheckpointWithItsNitro (){
+		Race ();
+		Game.Run ("move 25 0", "wait 0.2");
+		Assert.True (Cp (30).GetComponent<Checkpoint> ().isActive);
+		Game.Run ("press Fire1", "wait 0.5", "move 5 0");
+		Assert.Equal (0f, M.nitroAmount);
+		Trick canCan = Array.Find (Global.rider.tricks, t => t.name == "Can Can");
+		Game.Run ("axis Horizontal 0.01", "move 5 3", "press Trick1", "wait 0.6");
+		Assert.True (canCan.active);
+		Game.Run ("move 3 -5", "wait 0.05", "axis Horizontal 0");	// down in the trick's first half
+		Assert.True (M.crashed);
+		Assert.False (M.controlling);
+		Assert.Null (Global.rider.transform.parent);
+		Assert.NotNull (GameObject.Find ("blackening"));
+		Assert.False (canCan.active);
+		Assert.Equal (0, M.score);
+		// he lies still: a second later he is back on the bike at the checkpoint, with its nitro
+		Game.Run ("wait 1.2");
+		Assert.False (M.crashed);
+		Assert.True (M.controlling);
+		Assert.Equal (M.boneRoot, Global.rider.transform.parent);
+		Assert.True (Mathf.Abs (Cp (30).position.x + 1 - M.bodyWheelF.position.x) < 0.5f);
+		Assert.Equal (0.5f, M.nitroAmount);
+	}
+
+	// turned over in the air, then down: on a wheel upside down, or on the rider's back; upright it lands
+	[Theory]
+	[InlineData (1.45f, true)]
+	[InlineData (1, true)]
+	[InlineData (0.2f, false)]
+	public void LandingTurnedOverCrashes (float lean, bool crash){
+		Race ();
+		Turn (lean);
+		Assert.False (M.crashed);
+		Game.Run ("move 0 -5", "wait 0.1");
+		Assert.Equal (crash, M.crashed);
+	}
+
+	// the fork driven up hard (the ground's hit, > 10 m/s) crashes a bike turned 41 to 90 degrees from the ground
+	[Theory]
+	[InlineData (0, false)]
+	[InlineData (0.3f, true)]
+	[InlineData (0.6f, false)]
+	public void AHardForkHitCrashesATurnedBike (float lean, bool crash){
+		Race ();
+		Turn (lean);
+		Assert.False (M.crashed);
+		M.bodySuspF.transform.localPosition += new Vector3 (0, 0.3f, 0);
+		Game.Run ("wait 0.05");
+		Assert.Equal (crash, M.crashed);
+	}
+
+	[Fact]
+	public void ACrashFlightScoresAndWithNoCheckpointHeRespawnsWhereHeLies (){
+		Race ();
+		// a loop too fast for the bike: the rider is thrown off backwards
+		Game.Run ("move 0 3", "axis Horizontal -1", "wait 0.3", "axis Horizontal 0");
+		Assert.True (M.crashed);
+		Assert.Null (M.curCheckpoint);
+		string s = Game.Run ("wait 2.5", "show");
+		Assert.Contains ("m Crash Flight!", s);
+		float cam = Camera.main.transform.position.x, x = Global.rider.body.position.x;
+		Assert.True (Mathf.Abs (cam - x) < 1 && Mathf.Abs (cam - M.bodyRoot.position.x) > 5);	// the camera went with him
+		Game.Run ("move 0 -3");		// down, he lies still
+		int bonus = Mathf.RoundToInt (Vector3.Distance (Global.rider.body.position, M.crashPos) * 1.5f) * 10;
+		Game.Run ("wait 0.05");
+		Assert.Equal (bonus, M.score);
+		Game.Run ("wait 1.2");
+		Assert.True (M.controlling);
+		Assert.True (Mathf.Abs (x - M.bodyWheelF.position.x) < 0.5f);
+	}
+
+	// ---- 13. checkpoints, laps and finish
+
+	[Fact]
+	public void TheFinishPaysPlacePrizeBonusAndUnlocks (){
+		Race ();
+		Jump (0.85f, "Trick1");
+		Jump (0.85f, "Trick2");
+		Assert.Equal (1500, M.score);
+		string s = ToFinish ();
+		Assert.Contains ("[msFinish in cross]", s);
+		Assert.Contains ("Position\n  1st\n", s);
+		Assert.Contains ("Reward\n  $500\n  Tricks\n  2\n  Score\n  1500\n  Bonus\n  $200\n", s);
+		foreach (string t in new[] { "$200 Finish in 2:00", "$150 Lead a lap", "$300 Win without a crash", "Track Big Air", "Power upgrade", "Second color" })
+			Assert.Contains ("  " + t + "\n", s);
+		Assert.Equal (500 + 500 + 200 + 650, Global.instance.money);
+		s = Game.Run ("click OK", "wait 1", "click Dusty Cross", "wait 0.5", "show");
+		Assert.Contains ("[msTrack in newMenu]\n  $1850\n", s);
+		Assert.Contains ("Score : 1500", s);
+		Assert.False (Global.instance.levels[2].isLocked);
+	}
+
+	[Fact]
+	public void LapsCountAtTheStartLineAndOnlyTheLastLapFinishes (){
+		Race ();
+		foreach (float x in new[] { 30f, 60 }){
+			Game.Run (Move (x - M.bodyRoot.position.x), "wait 0.1");
+			Assert.True (Cp (x).GetComponent<Checkpoint> ().isActive);
+		}
+		Game.Run ("move 37 0", "wait 0.3");	// 97: the finish line on lap 1
+		Assert.False (M.finished);
+		string s = Game.Run ("move 6 0", "wait 0.1", "show");	// 103: over the start line
+		Assert.Equal (2, M.curLap);
+		Assert.Contains ("2 of 2", s);
+		Assert.Contains ("Lap time : 0:", s);
+		Game.Run ("move 94 0", "wait 0.3");	// 197: the finish line on the last lap
+		Assert.True (M.finished);
+		Assert.False (M.controlling);
+	}
+
+	// behind rivals' faster rides: 2nd pays its prize and the score bonus; 4th pays nothing, not even the bonus
+	[Theory]
+	[InlineData (1, "2nd", "$300", "$200", 500)]
+	[InlineData (3, "4th", "$0", "$0", 0)]
+	public void APlaceBehindRivalsPaysItsPrize (int rivals, string place, string reward, string bonus, int money){
+		Race ();
+		ToFinish ();
+		for (int i = 1; i < rivals; i++){
+			Game.Run ("click OK", "wait 1");
+			Again ();
+			ToFinish ();
+		}
+		Game.Run ("click OK", "wait 1");
+		Again ();
+		Jump (0.85f, "Trick1");
+		Jump (0.85f, "Trick2");
+		int before = Global.instance.money;
+		string s = ToFinish (196.5f);	// just short of the rivals, who stand on the line
+		Assert.Contains ("Position\n  " + place + "\n  Time\n", s);
+		Assert.Contains ("Reward\n  " + reward + "\n", s);
+		Assert.Contains ("Bonus\n  " + bonus + "\n", s);
+		Assert.Contains ("Win to unlock Track Big Air", s);
+		Assert.Equal (money, Global.instance.money - before);
+	}
+}
