@@ -7,7 +7,7 @@ using Xunit;
 
 // The game as the example starts it, on a fresh progress file, driven by the example's commands.
 static class Game {
-	public static readonly string PrefsFile = Path.Combine (Path.GetTempPath (), "moto-tests.prefs");
+	public static readonly string PrefsFile = Path.Combine (Path.GetTempPath (), "moto-tests-" + System.Environment.ProcessId + ".prefs");
 
 	// boots into the main menu; fresh: progress erased first
 	public static void Boot (bool fresh = true){

@@ -118,13 +118,15 @@ public class RaceTests {
 		Assert.Equal (JointDriveMode.None, front.angularXDrive.mode);
 		Assert.True (M.rpm > 0.4f);
 		Assert.Contains (M.bodyRoot.GetComponentsInChildren<AudioSource> (), a => a.isPlaying && a.clip.name == "engineAcc");
+		Assert.True (M.bodyRoot.angularVelocity.z < 0);	// the anti-wheelie holds the nose down
 		Game.Run ("axis Vertical -1", "wait 0.3");
 		Assert.Equal (JointDriveMode.Velocity, front.angularXDrive.mode);
 		Assert.Equal (M.brakePower, front.angularXDrive.maximumForce);
 		Assert.True (M.rpm < 0.2f);
 		Assert.Contains (M.bodyRoot.GetComponentsInChildren<AudioSource> (), a => a.isPlaying && a.clip.name == "engineRelease");
 		Game.Run ("axis Vertical 0", "axis Horizontal -1", "wait 0.1", "axis Horizontal 0");
-		Assert.True (M.bodyRoot.centerOfMass.x > 0.05f);	// the weight goes back
+		Assert.True (M.bodyRoot.centerOfMass.x > 0.05f);	// the weight goes back, the lean torque turns the bike back
+		Assert.True (M.bodyRoot.angularVelocity.z > 1);
 		// nitro spends the bar, fires the jet and whitens the screen; with the bar empty Fire1 does nothing
 		Game.Run ("move 0 0", "press Fire1", "wait 0.02");
 		Assert.True (M.inNitro);
@@ -183,6 +185,8 @@ public class RaceTests {
 		Game.Run ("wait 0.2");
 		Assert.Equal (trick, M.curTrick != null ? M.curTrick.name : null);
 		Assert.Equal (trick != null, M.inTrick);
+		if (trick != null)
+			Assert.True (Global.rider.anim.IsPlaying (M.curTrickAnim));
 	}
 
 	[Fact]
