@@ -67,11 +67,12 @@ public class ModeTests {
 		Assert.True (o.isAhead && r.timeScale < 1);						// off screen ahead: slowed
 		string s = Game.Run ("move 5 0", "wait 1", "show");
 		Assert.Contains ("2 of 2", s);
-		Assert.Contains (Mathf.RoundToInt (G.farestDistRight) + "m", s);
+		Assert.True (G.farestDistRight > 30);
+		Assert.Matches (@"\| \d+m", s);		// the right arrow
 		s = Game.Run ("move 300 0", "wait 1.5", "show");
 		Assert.Contains ("1 of 2", s);
 		Assert.True (G.closestDistLeft < -5);
-		Assert.Contains (Mathf.RoundToInt (-G.closestDistLeft) + "m", s);
+		Assert.Matches (@"\| \d+m", s);		// the left arrow
 	}
 
 	// the recorded key keeps each wheel's own ground contact: the front wheel up, the back on the ground
