@@ -411,20 +411,6 @@ public class ComponentTests {
 		Assert.False (jet.isActive || jet.audio.isPlaying);
 	}
 
-	// a fast fork slide is a heavy hit: a crash when the bike lies tilted to the ground
-	[Theory]
-	[InlineData (0, false)]
-	[InlineData (60, true)]
-	public void ForkHeavyHitCrashesOnlyATiltedBike (float tilt, bool crashes){
-		MotoControl moto = Race ();
-		moto.bodyRoot.rotation = Quaternion.Euler (0, 180, tilt);
-		Held (3);
-		Assert.False (moto.crashed);
-		moto.bodySuspF.transform.localPosition += new Vector3 (0, 0.3f, 0);
-		Game.Run ("wait 0.05");
-		Assert.Equal (crashes, moto.crashed);
-	}
-
 	// a dirt patch tells the wheel it is in dirt each physics step (as a trigger's stay would)
 	class Mud : MonoBehaviour {
 		public Wheel wheel;

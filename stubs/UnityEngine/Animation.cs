@@ -2,7 +2,7 @@
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public enum WrapMode { Default, Once, Loop, ClampForever }
+	public enum WrapMode { Default, Loop }
 
 	// a named placeholder with a length in seconds
 	public class AnimationClip : Object {
@@ -19,11 +19,11 @@ namespace UnityEngine {
 		public AnimationClip clip;
 		public float time, speed = 1, weight;
 		public bool enabled;	// playing
-		public WrapMode wrapMode;	// Loop and ClampForever keep playing past the end
+		public WrapMode wrapMode;	// Loop keeps playing past the end
 		internal float fade;	// weight change per second while cross-fading
 
 		public float length { get { return clip.length; } }
-		public float normalizedTime { get { return time / length; } set { time = value * length; } }
+		public float normalizedTime { get { return time / length; } }
 	}
 
 	public class Animation : Behaviour {
@@ -57,7 +57,7 @@ namespace UnityEngine {
 		}
 
 		// fades the state in and the others out over fadeLength
-		public void CrossFade (string name, float fadeLength = 0.3f){
+		public void CrossFade (string name, float fadeLength){
 			AnimationState p = this [name];
 			if (p == null) return;
 			float rate = fadeLength > 0 ? 1 / fadeLength : 1e9f;
@@ -81,7 +81,7 @@ namespace UnityEngine {
 				if (!s.enabled) continue;
 				s.time += Time.deltaTime * s.speed;
 				s.weight = Mathf.Clamp01 (s.weight + s.fade * Time.deltaTime);
-				if (s.fade < 0 && s.weight <= 0 || s.time >= s.length && s.wrapMode != WrapMode.Loop && s.wrapMode != WrapMode.ClampForever) Stop (s);
+				if (s.fade < 0 && s.weight <= 0 || s.time >= s.length && s.wrapMode != WrapMode.Loop) Stop (s);
 			}
 		}
 	}

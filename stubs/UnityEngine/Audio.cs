@@ -2,7 +2,7 @@
 using System;
 
 namespace UnityEngine {
-	public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+	public enum AudioRolloffMode { Logarithmic }
 
 	// a named placeholder with a length in seconds
 	public class AudioClip : Object {

@@ -24,30 +24,29 @@ namespace UnityEngine {
 		}
 	}
 
-	// box: centre, size from the transform's position, rotation and lossy scale
+	// box: at the transform's position, its size turned and scaled by the transform's rotation and lossy scale
 	public class BoxCollider : Collider {
-		public Vector3 center, size = Vector3.one;
+		public Vector3 size = Vector3.one;
 
 		internal override Shape Shape (){
 			Quaternion q = transform.rotation;
 			Vector3 s = transform.lossyScale;
 			Shape sh = new Shape ();
-			sh.center = transform.TransformPoint (center);
+			sh.center = transform.position;
 			sh.axes = new Vector3[] { q * Vector3.right, q * Vector3.up, q * Vector3.forward };
 			sh.half = new float[] { Math.Abs (s.x * size.x) / 2, Math.Abs (s.y * size.y) / 2, Math.Abs (s.z * size.z) / 2 };
 			return sh;
 		}
 	}
 
-	// sphere: radius times the largest scale
+	// sphere: at the transform's position, radius times the largest scale
 	public class SphereCollider : Collider {
-		public Vector3 center;
 		public float radius = 0.5f;
 
 		internal override Shape Shape (){
 			Vector3 s = transform.lossyScale;
 			Shape sh = new Shape ();
-			sh.center = transform.TransformPoint (center);
+			sh.center = transform.position;
 			sh.radius = radius * Math.Max (Math.Abs (s.x), Math.Max (Math.Abs (s.y), Math.Abs (s.z)));
 			return sh;
 		}

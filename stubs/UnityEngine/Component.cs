@@ -8,7 +8,7 @@ namespace UnityEngine {
 
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go.transform; } }
-		public override string name { get { return go.name; } set { go.name = value; } }
+		public override string name { get { return go.name; } }
 
 		public T GetComponent<T> () where T : Component { return go.GetComponent<T> (); }
 

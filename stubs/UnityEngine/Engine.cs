@@ -45,8 +45,7 @@ namespace UnityEngine {
 			else if (Input.held.Add (name)) Input.down.Add (name);
 		}
 		public static void SetMouse (float x, float y){ Input.mousePosition = new Vector3 (x, y, 0); }
-		public static void SetScreen (int width, int height){ Screen.width = width; Screen.height = height; }
-		public static string PrefsFile { get { return PlayerPrefs.file; } set { PlayerPrefs.file = value; PlayerPrefs.data = null; } }
+		public static string PrefsFile { set { PlayerPrefs.file = value; PlayerPrefs.data = null; } }
 		public static void Seed (int seed){ Random.seed = seed; }
 
 		// frames of 1/60 s
@@ -91,7 +90,7 @@ namespace UnityEngine {
 			hosting = true;
 		}
 
-		// destroys everything, prefabs and registrations too, and resets time, input and screen
+		// destroys everything, prefabs and registrations too, and resets time, input and the cursor
 		public static void Reset (){
 			foreach (GameObject g in objects.ToArray ()) DestroyNow (g);
 			objects.Clear ();
@@ -109,12 +108,10 @@ namespace UnityEngine {
 			levelStart = 0;
 			Time.time = Time.deltaTime = Time.fixedTime = Time.realtimeSinceStartup = 0;
 			Time.timeScale = 1;
-			Time.fixedDeltaTime = 0.02f;
 			Input.axes.Clear ();
 			Input.held.Clear ();
 			Input.down.Clear ();
 			Input.mousePosition = Vector3.zero;
-			SetScreen (1024, 768);
 			Screen.showCursor = true;
 			PlayerPrefs.data = null;
 		}

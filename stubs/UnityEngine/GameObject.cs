@@ -13,7 +13,6 @@ namespace UnityEngine {
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject () : this ("New Game Object"){}
 		public GameObject (string name){
 			this.name = name;
 			t = new Transform ();
@@ -78,7 +77,7 @@ namespace UnityEngine {
 		}
 
 		// to every MonoBehaviour, disabled ones too, of an active object
-		public void SendMessage (string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver){
+		public void SendMessage (string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver){
 			bool got = false;
 			if (act) foreach (Component c in comps.ToArray ())
 				if (c is MonoBehaviour && !c.destroyed) got |= Engine.Send (c, methodName, value);

@@ -1,8 +1,8 @@
 // Stand-in for UnityEngine's joints: they keep their settings only; the plain physics has no joints.
 namespace UnityEngine {
-	public enum JointDriveMode { None, Position, Velocity, PositionAndVelocity }
-	public enum ConfigurableJointMotion { Locked, Limited, Free }
-	public enum JointProjectionMode { None, PositionAndRotation, PositionOnly }
+	public enum JointDriveMode { None, Velocity }
+	public enum ConfigurableJointMotion { Locked, Limited }
+	public enum JointProjectionMode { PositionAndRotation }
 
 	public struct JointDrive {
 		public JointDriveMode mode;

@@ -1,7 +1,7 @@
-// Stand-in for UnityEngine's Matrix4x4: a 4x4 transform matrix (mRowColumn), for CombineInstance and Transform.localToWorldMatrix.
+// Stand-in for UnityEngine's Matrix4x4: a 4x4 transform matrix (mRowColumn; the bottom row is 0 0 0 m33), for CombineInstance and Transform.localToWorldMatrix.
 namespace UnityEngine {
 	public struct Matrix4x4 {
-		public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
+		public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m33;
 
 		public static Matrix4x4 identity { get { return TRS (Vector3.zero, Quaternion.identity, Vector3.one); } }
 

@@ -4,8 +4,7 @@ using System.Collections.Generic;
 namespace UnityEngine {
 	public struct Particle {
 		public Vector3 position, velocity;
-		public float energy, size, rotation, angularVelocity;
-		public Color color;
+		public float energy, size;
 	}
 
 	public class ParticleEmitter : Component {
@@ -27,9 +26,6 @@ namespace UnityEngine {
 			p.velocity = velocity;
 			p.size = size;
 			p.energy = energy;
-			p.color = color;
-			p.rotation = rotation;
-			p.angularVelocity = angularVelocity;
 			list.Add (p);
 		}
 
@@ -43,16 +39,13 @@ namespace UnityEngine {
 					continue;
 				}
 				p.position += p.velocity * dt;
-				p.rotation += p.angularVelocity * dt;
 				list [i] = p;
 			}
 		}
 	}
 
-	// counts what it is told to emit
+	// its particles would only be drawn, so Emit does nothing here
 	public class ParticleSystem : Component {
-		public int particleCount;
-
-		public void Emit (int count){ particleCount += count; }
+		public void Emit (int count){}
 	}
 }

@@ -3,20 +3,17 @@ using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+	public enum ForceMode { Force, Impulse }
 	public enum CollisionDetectionMode { Discrete, Continuous }
-	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+	public enum RigidbodyInterpolation { Extrapolate }
 
 	public struct RaycastHit { public Vector3 point, normal; public float distance; }
 	public struct ContactPoint { public Vector3 point, normal; }
 
 	// what a collider's GameObject is told about the other side; the normal points from the other side towards it
 	public class Collision {
-		public Collider collider;
-		public Rigidbody rigidbody;
-		public Vector3 relativeVelocity;
+		public GameObject gameObject;
 		public ContactPoint[] contacts;
-		public GameObject gameObject { get { return collider.gameObject; } }
 	}
 
 	public static class Physics {
@@ -81,8 +78,8 @@ namespace UnityEngine {
 						Send (b, "OnTriggerEnter", a);
 					} else {
 						string m = was ? "OnCollisionStay" : "OnCollisionEnter";
-						Send (a, m, Hit (b, rb, ra, p, n));
-						Send (b, m, Hit (a, ra, rb, p, -n));
+						Send (a, m, Hit (b, p, n));
+						Send (b, m, Hit (a, p, -n));
 					}
 				}
 			touching = now;
@@ -90,7 +87,6 @@ namespace UnityEngine {
 
 		static int Depth (Transform t){ int d = 0; for (; t.parent != null; t = t.parent) d++; return d; }
 		static bool Moving (Rigidbody r){ return r != null && !r.isKinematic; }
-		static Vector3 Velocity (Rigidbody r){ return r != null ? r.velocity : Vector3.zero; }
 
 		static List<Collider> Live (){
 			List<Collider> list = new List<Collider> ();
@@ -101,11 +97,9 @@ namespace UnityEngine {
 			return list;
 		}
 
-		static Collision Hit (Collider other, Rigidbody otherBody, Rigidbody self, Vector3 point, Vector3 normal){
+		static Collision Hit (Collider other, Vector3 point, Vector3 normal){
 			Collision c = new Collision ();
-			c.collider = other;
-			c.rigidbody = otherBody;
-			c.relativeVelocity = Velocity (otherBody) - Velocity (self);
+			c.gameObject = other.gameObject;
 			c.contacts = new ContactPoint[] { new ContactPoint { point = point, normal = normal } };
 			return c;
 		}

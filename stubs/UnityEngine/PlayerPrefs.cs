@@ -25,11 +25,11 @@ namespace UnityEngine {
 			}
 		}
 
-		public static int GetInt (string key, int defaultValue = 0){
+		public static int GetInt (string key, int defaultValue){
 			object v;
 			return D.TryGetValue (key, out v) && v is int ? (int)v : defaultValue;
 		}
-		public static float GetFloat (string key, float defaultValue = 0){
+		public static float GetFloat (string key, float defaultValue){
 			object v;
 			return D.TryGetValue (key, out v) && v is float ? (float)v : defaultValue;
 		}

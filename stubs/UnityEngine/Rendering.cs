@@ -3,8 +3,8 @@ using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public enum SkinQuality { Auto, Bone1, Bone2, Bone4 }
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum SkinQuality { Bone1, Bone2 }
+	public enum TextAnchor { MiddleLeft, MiddleRight }
 
 	public class Texture : Object {}
 
@@ -32,11 +32,9 @@ namespace UnityEngine {
 		public void SetColor (string name, Color value){ props [name] = value; }
 		public Color GetColor (string name){ return Get (name, new Color ()); }
 		public void SetFloat (string name, float value){ props [name] = value; }
-		public float GetFloat (string name){ return Get (name, 0f); }
 		public void SetTextureOffset (string name, Vector2 offset){ props [name + ".offset"] = offset; }
 		public Vector2 GetTextureOffset (string name){ return Get (name + ".offset", new Vector2 ()); }
 		public void SetTextureScale (string name, Vector2 scale){ props [name + ".scale"] = scale; }
-		public Vector2 GetTextureScale (string name){ return Get (name + ".scale", new Vector2 (1, 1)); }
 	}
 
 	public class Renderer : Component {
@@ -75,15 +73,12 @@ namespace UnityEngine {
 	public class Mesh : Object {
 		public Vector3[] vertices = new Vector3 [0], normals = new Vector3 [0];
 		public Color[] colors = new Color [0];
-		public int[] triangles = new int [0];
 
 		// appends the meshes; their vertices are taken as they are (the game passes useMatrices false)
 		public void CombineMeshes (CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices){
 			List<Vector3> v = new List<Vector3> (), n = new List<Vector3> ();
 			List<Color> c = new List<Color> ();
-			List<int> t = new List<int> ();
 			foreach (CombineInstance ci in combine){
-				foreach (int i in ci.mesh.triangles) t.Add (v.Count + i);
 				v.AddRange (ci.mesh.vertices);
 				n.AddRange (ci.mesh.normals);
 				c.AddRange (ci.mesh.colors);
@@ -91,7 +86,6 @@ namespace UnityEngine {
 			vertices = v.ToArray ();
 			normals = n.ToArray ();
 			colors = c.ToArray ();
-			triangles = t.ToArray ();
 		}
 	}
 
@@ -100,9 +94,9 @@ namespace UnityEngine {
 		public Matrix4x4 transform;
 	}
 
-	// a perspective camera looking down its local z, over the host's Screen size
+	// a perspective camera of 60 degrees looking down its local z, over the Screen size
 	public class Camera : Behaviour {
-		public float fieldOfView = 60;
+		const float fieldOfView = 60;
 
 		// the enabled camera tagged "MainCamera"
 		public static Camera main {

@@ -16,10 +16,10 @@ namespace UnityEngine {
 
 		public void AddForce (Vector3 force, ForceMode mode = ForceMode.Force){ dv += Change (force, mode); }
 		public void AddTorque (Vector3 torque, ForceMode mode = ForceMode.Force){ dw += Change (torque, mode); }
-		public void AddRelativeTorque (Vector3 torque, ForceMode mode = ForceMode.Force){ AddTorque (transform.TransformDirection (torque), mode); }
-		public void AddRelativeTorque (float x, float y, float z, ForceMode mode = ForceMode.Force){ AddRelativeTorque (new Vector3 (x, y, z), mode); }
+		public void AddRelativeTorque (Vector3 torque, ForceMode mode){ AddTorque (transform.TransformDirection (torque), mode); }
+		public void AddRelativeTorque (float x, float y, float z, ForceMode mode){ AddRelativeTorque (new Vector3 (x, y, z), mode); }
 
-		public void AddForceAtPosition (Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force){
+		public void AddForceAtPosition (Vector3 force, Vector3 position, ForceMode mode){
 			AddForce (force, mode);
 			AddTorque (Vector3.Cross (position - worldCenterOfMass, force), mode);
 		}
@@ -30,12 +30,7 @@ namespace UnityEngine {
 
 		// torques act like forces on the mass: there is no inertia tensor
 		Vector3 Change (Vector3 f, ForceMode mode){
-			switch (mode){
-				case ForceMode.Force: return f / mass * Time.fixedDeltaTime;
-				case ForceMode.Acceleration: return f * Time.fixedDeltaTime;
-				case ForceMode.Impulse: return f / mass;
-				default: return f;
-			}
+			return mode == ForceMode.Impulse ? f / mass : f / mass * Time.fixedDeltaTime;
 		}
 	}
 }

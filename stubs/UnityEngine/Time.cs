@@ -5,7 +5,7 @@ namespace UnityEngine {
 		// the fixed step inside FixedUpdate
 		public static float deltaTime { get; internal set; }
 		public static float fixedTime { get; internal set; }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedDeltaTime { get; } = 0.02f;
 		public static float timeScale { get; set; } = 1;
 		// real time, unscaled
 		public static float realtimeSinceStartup { get; internal set; }
