@@ -70,6 +70,8 @@ public static partial class Program {
 		return g;
 	}
 
+	static Suspension Susp (GameObject g){ Body (g).AddComponent<AudioSource> (); return g.AddComponent<Suspension> (); }
+
 	static void Box (GameObject g, float x, float y, float z){ g.AddComponent<BoxCollider> ().size = new Vector3 (x, y, z); }
 
 	static void WheelBody (GameObject g){
@@ -103,11 +105,9 @@ public static partial class Program {
 		At (g, "bodyRoot/RiderPlace", 0, 0.4f);
 		Box (At (g, "bodyRoot/UpperChassis", 0, 0.3f), 0.6f, 0.2f, 0.3f);
 		Box (At (g, "bodyRoot/WindShield", -0.5f, 0.35f), 0.1f, 0.3f, 0.3f);
-		Body (At (g, "bodyRoot/bodySuspBack", 0.35f, -0.25f)).AddComponent<AudioSource> ();
-		g.transform.Find ("bodyRoot/bodySuspBack").gameObject.AddComponent<Suspension> ();
+		Susp (At (g, "bodyRoot/bodySuspBack", 0.35f, -0.25f));
 		WheelBody (At (g, "bodyRoot/bodySuspBack/bodyWheelBack", 0.35f, -0.25f));
-		Body (At (g, "bodyRoot/bodySuspFront", -0.45f, -0.1f)).AddComponent<AudioSource> ();
-		Suspension fork = g.transform.Find ("bodyRoot/bodySuspFront").gameObject.AddComponent<Suspension> ();
+		Suspension fork = Susp (At (g, "bodyRoot/bodySuspFront", -0.45f, -0.1f));
 		fork.isHinge = false;
 		fork.isSlider = true;
 		WheelBody (At (g, "bodyRoot/bodySuspFront/bodyWheelFront", -0.25f, -0.4f));

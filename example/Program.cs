@@ -146,10 +146,11 @@ public static partial class Program {
 			return "no bike\n";
 		List<Rigidbody> bodies = new List<Rigidbody> (moto.bodyRoot.GetComponentsInChildren<Rigidbody> ());
 		Vector3 p = moto.bodyRoot.position + d;
-		float restY = moto.transform.TransformPoint (Global.instance.curBike.transform.Find ("bodyRoot").localPosition).y;
+		Transform prefab = Global.instance.curBike.transform, restRoot = prefab.Find ("bodyRoot");
+		float restY = moto.transform.TransformPoint (restRoot.localPosition).y;
 		moto.bodyRoot.position = new Vector3 (p.x, Mathf.Max (p.y, restY), p.z);
 		if (p.y <= restY && Vector3.Dot (moto.bodyRoot.transform.up, Vector3.up) > 0.85f)	// a bike not far from upright settles on both wheels
-			moto.bodyRoot.rotation = moto.transform.rotation * Global.instance.curBike.transform.Find ("bodyRoot").localRotation;
+			moto.bodyRoot.rotation = moto.transform.rotation * restRoot.localRotation;
 		foreach (Rigidbody b in bodies){
 			b.velocity = b.angularVelocity = Vector3.zero;
 			if (b == moto.bodyRoot)
@@ -157,7 +158,7 @@ public static partial class Program {
 			string path = b.name;
 			for (Transform t = b.transform.parent; t != moto.transform; t = t.parent)
 				path = t.name + "/" + path;
-			Transform rest = Global.instance.curBike.transform.Find (path);
+			Transform rest = prefab.Find (path);
 			b.transform.localPosition = rest.localPosition;
 			b.transform.localRotation = rest.localRotation;
 		}

@@ -306,9 +306,9 @@ public static partial class Program {
 		Button (p, "butQuality", "Quality", mc);
 		p = Panel (out m.twQuality);
 		foreach (string n in new[] { "Low", "Med", "High" }){
-			Label (p, "but" + n, n).gameObject.AddComponent<UIButtonColor> ();
-			p.transform.Find ("but" + n).gameObject.AddComponent<UIButtonMessage> ().functionName = "butQ" + n;
-			p.transform.Find ("but" + n).GetComponent<UIButtonMessage> ().target = mc;
+			GameObject b = Button (p, "but" + n, null, mc, "butQ" + n);
+			b.AddComponent<UILabel> ().text = n;
+			b.AddComponent<UIButtonColor> ();
 		}
 		Label (Panel (out m.twChallenge), "lbChallengeText", "");
 		Label (Panel (out m.twFinishUp), "", "Finish");
@@ -319,16 +319,11 @@ public static partial class Program {
 		p = Panel (out m.twFinishButtons);
 		Button (p, "butTrackOk", "OK", mc);
 		Button (p, "butTrackRestart", "Restart", mc);
-		if (tut){
-			p = Panel (out m.twSimplePauseMenu);
-			Button (p, "butResume", "Resume", mc, "butPauseResume");
-			Button (p, "butExit", "Exit", mc, "butTrackExit");
-		}
-		else {
-			p = Panel (out m.twPauseMenu);
-			Button (p, "butResume", "Resume", mc, "butPauseResume");
+		p = tut ? Panel (out m.twSimplePauseMenu) : Panel (out m.twPauseMenu);
+		Button (p, "butResume", "Resume", mc, "butPauseResume");
+		Button (p, "butExit", "Exit", mc, "butTrackExit");
+		if (!tut){
 			Button (p, "butRestart", "Restart", mc, "butTrackRestart");
-			Button (p, "butExit", "Exit", mc, "butTrackExit");
 			Tick (Go ("pauseChallenges", p), "pauseChallenge");
 			foreach (string n in new[] { "Basic", "Master", "Pro" }){
 				GameObject b = Go ("pauseTrick" + n, p);

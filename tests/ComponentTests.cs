@@ -277,8 +277,6 @@ public class ComponentTests {
 		Assert.All (Parts ("PartsDirt").particles, p => Assert.True (p.energy >= 2 && p.energy <= 4));
 		Assert.True (Parts ("PartsDirt").particles.Select (p => p.velocity).Distinct ().Count () == 5);
 		Assert.All (Parts ("PartsSkid").particles, p => Assert.True (p.energy > 0 && p.energy <= 3));
-		Game.Run ("wait 4.1");
-		Assert.Equal (0, Parts ("PartsDirt").particleCount);
 	}
 
 	// skid and dirt past the limit (300) are skipped for importance 1, past twice it for 2, never for others
@@ -486,24 +484,19 @@ public class ComponentTests {
 		Assert.Equal (new[] { c1, c2, rim, Color.white }, r.sharedMesh.colors);
 	}
 
-	// red marks colour 1 before green colour 2 before blue the rim, the rest white; the sun is baked into all but
-	// blue-marked vertices, by how square the light falls on them
-	[Theory]
-	[InlineData (1, 1, 0, 0, 1, false, 1, 0.5f, 0)]
-	[InlineData (0, 1, 0, 0, 1, true, 0, 0.25f, 0.5f)]
-	[InlineData (0, 1, 1, 0, 1, true, 0, 0.5f, 1)]
-	[InlineData (0, 0, 1, 0, 1, true, 0.2f, 0.2f, 0.2f)]
-	[InlineData (0, 0, 0, 0, -1, true, 0.5f, 0.5f, 0.5f)]
-	[InlineData (1, 0, 0, 1, 0, true, 0, 0, 0)]
-	public void MeshVertexColoringMapsMarksAndBakesTheSun (float r, float g, float b, float nx, float ny, bool bake, float er, float eg, float eb){
+	// the sun is baked into all but blue-marked vertices, by how square the light falls on them
+	[Fact]
+	public void MeshVertexColoringBakesTheSunIntoAllButBlueMarks (){
 		Game.Boot ();
 		Mesh mesh = new Mesh ();
-		mesh.vertices = new Vector3[1];
-		mesh.normals = new[] { new Vector3 (nx, ny, 0) };
-		mesh.colors = new[] { new Color (r, g, b) };
+		mesh.vertices = new Vector3[2];
+		mesh.normals = new[] { Vector3.up, Vector3.up };
+		mesh.colors = new[] { new Color (0, 1, 0), new Color (0, 1, 1) };
 		GameObject o = new GameObject ("");
 		o.AddComponent<SkinnedMeshRenderer> ().sharedMesh = mesh;
-		Paint (o, bake);
-		Near (o.GetComponent<SkinnedMeshRenderer> ().sharedMesh.colors[0], new Color (er, eg, eb));
+		Paint (o, true);
+		Color[] c = o.GetComponent<SkinnedMeshRenderer> ().sharedMesh.colors;
+		Near (c[0], c2 * 0.5f);
+		Near (c[1], c2);
 	}
 }

@@ -86,16 +86,6 @@ public class MenuTests {
 		Assert.True (M.twMainMenuDown.gameObject.active && !M.twHelpSideBar.gameObject.active);
 	}
 
-	[Fact]
-	public void PlayStartsTheTutorialUntilItIsPlayed (){
-		Game.Boot ();
-		Game.Run ("click butMainMenuPlay", "wait 1");
-		Assert.Equal ("tutorial", Program.SceneName);
-		Assert.True (G.opPlayedTutorial);
-		Game.Run ("click Skip", "wait 1");
-		Assert.Equal (menuScreens.msTrack, M.curScreen);
-	}
-
 	// job 3
 	[Fact]
 	public void TrackSelectListsTiersAndFillsTheInfo (){

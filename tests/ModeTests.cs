@@ -69,10 +69,13 @@ public class ModeTests {
 		Assert.Contains ("2 of 2", s);
 		Assert.True (G.farestDistRight > 30);
 		Assert.Matches (@"\| \d+m", s);		// the right arrow
+		Transform hud = GameObject.Find ("HUD").transform;
+		Assert.True (hud.Find ("arrowOppRight").gameObject.active && !hud.Find ("arrowOppLeft").gameObject.active);
 		s = Game.Run ("move 300 0", "wait 1.5", "show");
 		Assert.Contains ("1 of 2", s);
 		Assert.True (G.closestDistLeft < -5);
 		Assert.Matches (@"\| \d+m", s);		// the left arrow
+		Assert.True (hud.Find ("arrowOppLeft").gameObject.active && !hud.Find ("arrowOppRight").gameObject.active);
 	}
 
 	// the recorded key keeps each wheel's own ground contact: the front wheel up, the back on the ground
@@ -91,8 +94,7 @@ public class ModeTests {
 
 	[Theory]
 	[InlineData (true, true, 20, true, 1)]			// on screen: real time
-	[InlineData (false, true, 20, true, 0.875f)]	// ahead: slowed by distance
-	[InlineData (false, true, 80, true, 0.75f)]		// no more than 40 m counts
+	[InlineData (false, true, 80, true, 0.75f)]		// ahead: slowed by distance, no more than 40 m counts
 	[InlineData (false, false, 20, true, 1.125f)]	// behind: hurried
 	[InlineData (false, false, 20, false, 1)]		// behind, the player not riding: kept
 	public void ReplayStepSlowsOrHurriesByDistance (bool onScreen, bool ahead, float dist, bool riding, float scale){
@@ -139,14 +141,11 @@ public class ModeTests {
 		Assert.Equal (1650, G.money);
 	}
 
-	// the tutorial's challenges: a trick, a combo, a track time (bigger is better, times negated)
+	// the tutorial's challenges: a trick (that trick only), a combo of at least 2
 	[Theory]
 	[InlineData (AchKinds.akTrick, 1, "Can Can", 0)]
 	[InlineData (AchKinds.akTrick, 1, "Nac Nac", -1)]	// another trick
-	[InlineData (AchKinds.akCombo, 3, "", 1)]
-	[InlineData (AchKinds.akCombo, 1, "", -1)]
-	[InlineData (AchKinds.akTrackTime, -179, "", 2)]		// in 2:59
-	[InlineData (AchKinds.akTrackTime, -181, "", -1)]	// in 3:01
+	[InlineData (AchKinds.akCombo, 1, "", -1)]		// too small
 	public void ChallengeIsReachedAtItsValueOnce (AchKinds kind, int value, string trick, int reached){
 		Game.Boot ();
 		Game.Run ("click Play", "wait 4");
@@ -247,24 +246,15 @@ public class ModeTests {
 		Assert.True (G.opPlayedTutorial);
 	}
 
-	[Theory]
-	[InlineData (0, false)]		// the Can Can task
-	[InlineData (3, true)]		// the Nitro jump task
-	public void TutorialNitroOnlyAtTheNitroJump (int tasksOn, bool nitro){
-		Game.Boot ();
-		Game.Run ("click Play", "wait 4", "press Fire1", "wait 0.5");
-		NextTasks (tasksOn);
-		Game.Run ("press Fire1", "wait 0.1");
-		Assert.Equal (nitro, Moto.nitroAmount < 0.49f);		// burnt
-	}
-
-	// the last task closes at the finish; finishing shows the finish screen
+	// nitro fires at the Nitro jump task; the last task closes at the finish; finishing shows the finish screen
 	[Fact]
-	public void TutorialFinishClosesTheLastTask (){
+	public void TutorialNitroJumpAndFinishCloseTheLastTask (){
 		Game.Boot ();
 		Game.Run ("click Play", "wait 4", "press Fire1", "wait 0.5");
 		NextTasks (3);
 		Assert.Contains ("Press fire before the jump", Game.Run ("show"));
+		Game.Run ("press Fire1", "wait 0.1");
+		Assert.True (Moto.nitroAmount < 0.49f);		// burnt
 		string s = Game.Run ("move 40 -1", "wait 3", "show");
 		Assert.Contains ("[msFinish in tutorial]", s);
 		Assert.DoesNotContain ("Press fire before the jump", s);

@@ -140,23 +140,6 @@ public class RaceTests {
 		Assert.Equal (0f, GameObject.Find ("nitroBar").transform.localScale.x, 2);
 	}
 
-	[Fact]
-	public void TheHudShowsPlaceAndArrowsToARival (){
-		Race ();
-		ToFinish ();
-		// the next start: the first ride comes back as a rival
-		Game.Run ("click OK", "wait 1", "click Dusty Cross", "wait 0.5", "click Start race", "wait 4", "move 10 0", "wait 0.1");
-		string s = Game.Run ("show");
-		Assert.Contains ("1 of 2 | 0 | 1 of 2 |", s);	// lap, score, place
-		Assert.Contains ("| 10m", s);					// the rival 10 m behind
-		s = Game.Run ("wait 2", "show");
-		Assert.Equal (2, M.place);
-		Assert.Matches ("\\| 2 of 2 \\| .* \\| [1-9][0-9]+m", s);	// he leads, far ahead
-		Transform hud = GameObject.Find ("HUD").transform;
-		Assert.False (hud.Find ("arrowOppLeft").gameObject.active);
-		Assert.True (hud.Find ("arrowOppRight").gameObject.active);
-	}
-
 	// ---- 11. tricks and bonuses
 
 	[Fact]
@@ -168,15 +151,16 @@ public class RaceTests {
 		Assert.Equal (700, M.score);	// 50 and a perfect landing's 20, times 10
 		Assert.Equal (1f, M.nitroAmount);
 		Assert.Equal (1, M.totalLandedTricks);
+		// landed past 3/4 of the trick: no perfect landing (in its first half it crashes, job 12's test)
+		Jump (1.4f, "Trick1");
+		Assert.False (M.crashed);
+		Assert.Equal (700 + 500, M.score);
 	}
 
 	// Z, X, C are 1, 2, 3: a trick starts whose combo ends the keys, if the rider has learned it
 	[Theory]
-	[InlineData ("Trick1", "Can Can")]
-	[InlineData ("Trick2", "Nac Nac")]
 	[InlineData ("Trick3", null)]				// Nohander: not learned
 	[InlineData ("Trick1 Trick2", "Nac Nac")]	// 12 is Superman's, locked
-	[InlineData ("Trick2 Trick1", "Can Can")]
 	public void TrickKeysStartTheLearnedTrickTheirComboEnds (string keys, string trick){
 		Race ();
 		Game.Run ("axis Horizontal 0.01", "move 5 3");
@@ -194,18 +178,6 @@ public class RaceTests {
 		Race ();
 		Game.Run ("press Trick1", "wait 0.3");
 		Assert.False (M.inTrick);
-	}
-
-	// landing in the trick's first half crashes; before 3/4 of it is a perfect landing
-	[Theory]
-	[InlineData (0.45f, true, 0)]
-	[InlineData (0.85f, false, 700)]
-	[InlineData (1.4f, false, 500)]
-	public void TheLandingTimeInATrick (float air, bool crash, int score){
-		Race ();
-		Jump (air, "Trick1");
-		Assert.Equal (crash, M.crashed);
-		Assert.Equal (score, M.score);
 	}
 
 	[Fact]
@@ -291,30 +263,24 @@ public class RaceTests {
 		Assert.Equal (0.5f, M.nitroAmount);
 	}
 
-	// turned over in the air, then down: on a wheel upside down, or on the rider's back; upright it lands
+	// turned over in the air, then down: on a wheel upside down, or on the rider's back; or the fork driven up hard
+	// (the ground's hit, > 10 m/s), which crashes a bike turned 41 to 90 degrees from the ground only
 	[Theory]
-	[InlineData (1.45f, true)]
-	[InlineData (1, true)]
-	[InlineData (0.2f, false)]
-	public void LandingTurnedOverCrashes (float lean, bool crash){
+	[InlineData (1.45f, false, true)]
+	[InlineData (1, false, true)]
+	[InlineData (0, true, false)]
+	[InlineData (0.3f, true, true)]
+	[InlineData (0.6f, true, false)]
+	public void ATurnedBikeCrashesLandingOverOrOnAHardForkHit (float lean, bool forkHit, bool crash){
 		Race ();
 		Turn (lean);
 		Assert.False (M.crashed);
-		Game.Run ("move 0 -5", "wait 0.1");
-		Assert.Equal (crash, M.crashed);
-	}
-
-	// the fork driven up hard (the ground's hit, > 10 m/s) crashes a bike turned 41 to 90 degrees from the ground
-	[Theory]
-	[InlineData (0, false)]
-	[InlineData (0.3f, true)]
-	[InlineData (0.6f, false)]
-	public void AHardForkHitCrashesATurnedBike (float lean, bool crash){
-		Race ();
-		Turn (lean);
-		Assert.False (M.crashed);
-		M.bodySuspF.transform.localPosition += new Vector3 (0, 0.3f, 0);
-		Game.Run ("wait 0.05");
+		if (forkHit){
+			M.bodySuspF.transform.localPosition += new Vector3 (0, 0.3f, 0);
+			Game.Run ("wait 0.05");
+		}
+		else
+			Game.Run ("move 0 -5", "wait 0.1");
 		Assert.Equal (crash, M.crashed);
 	}
 

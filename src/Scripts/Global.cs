@@ -123,11 +123,14 @@ public class Global : MonoBehaviour {
 		}
 		farestDistRight = right;
 		closestDistLeft = left;
-		int place = 1 + ahead;
-		if (moto.trickMode)
-			place = opps.Count == 0 || Mathf.Max (trickBest, moto.score) >= trickRival ? 1 : 2;
+		int place = moto.trickMode ? TrickPlace (Mathf.Max (trickBest, moto.score)) : 1 + ahead;
 		if (place != moto.place)
 			moto.SetPlace (place);
+	}
+
+	//freestyle: the event's best score against the rival's
+	int TrickPlace (int score){
+		return opps.Count == 0 || score >= trickRival ? 1 : 2;
 	}
 
 	// --------------------------------------------------------------------
@@ -391,7 +394,7 @@ public class Global : MonoBehaviour {
 		if (moto.trickMode){
 			trickBest = Mathf.Max (trickBest, moto.score);
 			tricksBefore += moto.totalLandedTricks;
-			place = opps.Count == 0 || trickBest >= trickRival ? 1 : 2;
+			place = TrickPlace (trickBest);
 			moto.SetPlace (place);
 		}
 
@@ -515,8 +518,7 @@ public class Global : MonoBehaviour {
 	}
 
 	public void ResumeGame (){
-		paused = false;
-		Time.timeScale = 1;
+		Unfreeze ();
 		replayManager.Resume ();
 	}
 

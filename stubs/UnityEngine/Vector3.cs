@@ -31,22 +31,11 @@ namespace UnityEngine {
 		public static float Distance (Vector3 a, Vector3 b){ return (a - b).magnitude; }
 		public static Vector3 Lerp (Vector3 a, Vector3 b, float t){ return a + (b - a) * Mathf.Clamp01 (t); }
 
-		// Unity's critically damped spring, over Time.deltaTime
+		// Mathf.SmoothDamp on each axis
 		public static Vector3 SmoothDamp (Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime){
-			float dt = Time.deltaTime;
-			if (dt <= 0) return current;
-			smoothTime = Math.Max (0.0001f, smoothTime);
-			float omega = 2f / smoothTime, k = omega * dt;
-			float exp = 1f / (1f + k + 0.48f * k * k + 0.235f * k * k * k);
-			Vector3 change = current - target;
-			Vector3 temp = (currentVelocity + omega * change) * dt;
-			currentVelocity = (currentVelocity - omega * temp) * exp;
-			Vector3 output = target + (change + temp) * exp;
-			if (Dot (target - current, output - target) > 0){
-				output = target;
-				currentVelocity = zero;
-			}
-			return output;
+			return new Vector3 (Mathf.SmoothDamp (current.x, target.x, ref currentVelocity.x, smoothTime),
+				Mathf.SmoothDamp (current.y, target.y, ref currentVelocity.y, smoothTime),
+				Mathf.SmoothDamp (current.z, target.z, ref currentVelocity.z, smoothTime));
 		}
 
 		public static Vector3 operator + (Vector3 a, Vector3 b){ return new Vector3 (a.x + b.x, a.y + b.y, a.z + b.z); }

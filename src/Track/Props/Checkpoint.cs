@@ -25,7 +25,10 @@ public class Checkpoint : MonoBehaviour {
 			Done ();
 	}
 
+	//задание закрыто: выполнено или пройдено дальше
 	void Done (){
+		if (tutGoalText == "" || done)
+			return;
 		done = true;
 		Global.menuControl.TutorialDone ();
 	}
@@ -35,9 +38,8 @@ public class Checkpoint : MonoBehaviour {
 		MotoControl moto = Global.moto;
 		isActive = true;
 		//до следующей точки доехал - прошлое задание закрыто
-		Checkpoint last = moto.curCheckpoint;
-		if (last && last.tutGoalText != "" && !last.done)
-			last.Done ();
+		if (moto.curCheckpoint)
+			moto.curCheckpoint.Done ();
 		moto.curCheckpoint = this;
 		nitro = moto.nitroAmount;
 
@@ -52,9 +54,8 @@ public class Checkpoint : MonoBehaviour {
 
 	public void Finish (){
 		isActive = true;
-		Checkpoint last = Global.moto.curCheckpoint;
-		if (last && last.tutGoalText != "" && !last.done)
-			last.Done ();	//финиш закрывает последнее задание
+		if (Global.moto.curCheckpoint)
+			Global.moto.curCheckpoint.Done ();	//финиш закрывает последнее задание
 		Global.instance.FinishTrack ();
 	}
 
