@@ -271,7 +271,7 @@ public static partial class Program {
 			Lv (g, "cross", "Dusty Cross", "cross", 1, 2, 4, false, "level:Big Air, power, paint", new[] { 500, 300, 150, 0 },
 				Ch ("Finish in 2:00", 200, AchKinds.akTrackTime, -120), Ch ("Lead a lap", 150, AchKinds.akLeadLap, 0),
 				Ch ("Win without a crash", 300, AchKinds.akNoCrashWin, 0)),
-			Lv (g, "freestyle", "Big Air", "freestyle", 2, 3, 2, true, "bike:Viper 450, trick:Superman, nitro, armor", new[] { 1000, 400, 0 },
+			Lv (g, "freestyle", "Big Air", "freestyle", 2, 3, 2, true, "bike:Viper 450, trick:Superman, nitro, armor, decals, rims, protraining", new[] { 1000, 400, 0 },
 				Ch ("Score 5000", 300, AchKinds.akScore, 5000), Ch ("Land 10 tricks", 200, AchKinds.akTotalTricks, 10),
 				Ch ("Jump 10 m high", 200, AchKinds.akJumpHeight, 10))
 		};
@@ -311,5 +311,6 @@ public static partial class Program {
 		gl.wheelDirtSound = Clip ("wheelDirt");
 		gl.money = 500;
 		gl.opRiderArmor = gl.opFastTricks = -1;
+		gl.opCheats = true;	// the developers' cheat keys
 	}
 }

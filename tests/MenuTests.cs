@@ -173,6 +173,8 @@ public class MenuTests {
 		Assert.Equal ("Rookie 125", G.curBike.text);
 		Assert.Equal (1, M.bikePlace.childCount);
 		Assert.StartsWith ("rookie", M.bikePlace.GetChild (0).name);
+		Game.Boot (false);
+		Assert.Equal ("Rookie 125", G.curBike.text);
 	}
 
 	// job 5

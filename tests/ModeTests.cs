@@ -57,8 +57,9 @@ public class ModeTests {
 		Assert.Empty (Object.FindObjectsOfType (typeof (Opp)));
 		Game.Run (Lap1);
 		Game.Run (Lap2);
-		Game.Run ("click OK", "wait 1");
-		Start ("Dusty Cross");
+		Game.Run ("click OK", "wait 1", "click Dusty Cross", "wait 0.5", "click Start race", "wait 2");
+		Assert.Equal (1, Moto.place);		// level with the rival at the start line
+		Game.Run ("wait 2.5");
 		Opp o = (Opp)Object.FindObjectOfType (typeof (Opp));
 		Replay r = o.GetComponent<Replay> ();
 		Assert.True (r.keys.Length > 50);
@@ -234,7 +235,6 @@ public class ModeTests {
 		Assert.Contains ("Backflip\n  Jump and lean back", s);
 		Assert.False (Moto.controlling);
 		// a crash fails the task, the respawn gives it again
-		G.opCheats = true;
 		Game.Run ("press Fire1", "wait 0.5", "press Crash", "wait 0.5");
 		Assert.True (Moto.crashed);
 		Assert.DoesNotContain ("Jump and lean back", Game.Run ("show"));
@@ -303,9 +303,6 @@ public class ModeTests {
 		Boot (Played);
 		Start ("Dusty Cross");
 		Game.Run ("move 10 0", "press Timeslow", "wait 0.1");
-		Assert.Equal (1, Time.timeScale);		// cheats off
-		G.opCheats = true;
-		Game.Run ("press Timeslow", "wait 0.1");
 		Assert.Equal (0.1f, Time.timeScale);
 		Game.Run ("press Timeslow", "wait 0.1");
 		Assert.Equal (1, Time.timeScale);
@@ -324,14 +321,16 @@ public class ModeTests {
 		Assert.Contains ("Position\n  1st", s);
 	}
 
-	// in freestyle the finish cheat ends the event with a score
+	// in freestyle the finish cheat ends the event with a score; the win unlocks decals, rims and pro training
 	[Fact]
 	public void FinishCheatEndsTheFreestyleEventWithAScore (){
 		Boot (BigAirOpen);
-		G.opCheats = true;
 		string s = Game.Run ("click Start race", "wait 4.5", "press CheatFinish", "wait 3", "show");
 		Assert.Contains ("[msFinish in freestyle]", s);
 		Assert.Contains ("Score\n  100000", s);
 		Assert.Equal (500 + 1000 + 20000 + 300, G.money);		// prize, score bonus, "Score 5000"
+		foreach (string t in new[] { "Decals", "Rims", "Pro training" })
+			Assert.Contains ("  " + t + "\n", s);
+		Assert.True (G.bikes[0].decalsUnlocked && G.bikes[0].rimsUnlocked && G.opFastTricks == 0);
 	}
 }

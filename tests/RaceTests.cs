@@ -343,7 +343,8 @@ public class RaceTests {
 		Assert.False (M.controlling);
 	}
 
-	// behind rivals' faster rides: 2nd pays its prize and the score bonus; 4th pays nothing, not even the bonus
+	// behind rivals' faster rides: 2nd pays its prize and the score bonus; 4th pays nothing, not even the bonus;
+	// only what is still locked is named
 	[Theory]
 	[InlineData (1, "2nd", "$300", "$200", 500)]
 	[InlineData (3, "4th", "$0", "$0", 0)]
@@ -357,6 +358,9 @@ public class RaceTests {
 		}
 		Game.Run ("click OK", "wait 1");
 		Again ();
+		if (rivals == 1)
+			foreach (MotoControl b in Global.instance.bikes)
+				b.paintUnlocked = false;		// the only unlock still locked
 		Jump (0.85f, "Trick1");
 		Jump (0.85f, "Trick2");
 		int before = Global.instance.money;
@@ -364,7 +368,10 @@ public class RaceTests {
 		Assert.Contains ("Position\n  " + place + "\n  Time\n", s);
 		Assert.Contains ("Reward\n  " + reward + "\n", s);
 		Assert.Contains ("Bonus\n  " + bonus + "\n", s);
-		Assert.Contains ("Win to unlock Track Big Air", s);
+		if (rivals == 1)
+			Assert.Contains ("Win to unlock Second color\n", s);
+		else
+			Assert.DoesNotContain ("Win to unlock", s);	// all had
 		Assert.Equal (money, Global.instance.money - before);
 	}
 }

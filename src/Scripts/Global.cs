@@ -117,7 +117,7 @@ public class Global : MonoBehaviour {
 		int ahead = 0;
 		foreach (Opp o in opps){
 			float d = o.body.position.x - moto.bodyTransform.position.x;
-			if (d > 0) ahead++;
+			if (d > 0.1f) ahead++;	//riders level at the start are not ahead of each other
 			if (d > right) right = d;
 			if (d < 0 && (left == 0 || d > left)) left = d;
 		}
@@ -432,8 +432,14 @@ public class Global : MonoBehaviour {
 					if (Unlock (u))
 						recentUnlocks.Add (UnlockToStr (u));
 			}
-			else
-				recentUnlocks.Add ("Win to unlock " + UnlockToStr (curLevel.unlock));
+			else {
+				List<string> still = new List<string> ();	//what is still locked
+				foreach (string u in curLevel.unlock.Split (','))
+					if (Unlock (u, false))
+						still.Add (u);
+				if (still.Count > 0)
+					recentUnlocks.Add ("Win to unlock " + UnlockToStr (string.Join (",", still.ToArray ())));
+			}
 		}
 
 		isAfterRace = true;
@@ -441,25 +447,26 @@ public class Global : MonoBehaviour {
 		menuControl.SetScreen (menuScreens.msFinish);
 	}
 
-	bool Unlock (string u){
+	//true when u names something still locked; apply: unlocks it
+	bool Unlock (string u, bool apply = true){
 		string[] p = u.Trim ().Split (':');
 		bool got = false;
 		foreach (Level l in levels)
-			if (p[0] == "level" && l.text == p[1] && l.isLocked){ l.isLocked = false; l.newLevel = got = true; }
+			if (p[0] == "level" && l.text == p[1] && l.isLocked){ got = true; if (apply){ l.isLocked = false; l.newLevel = true; } }
 		foreach (Trick t in riderPrefab.tricks)
-			if (p[0] == "trick" && t.name == p[1] && t.isLocked){ t.isLocked = false; t.newTrick = got = true; }
+			if (p[0] == "trick" && t.name == p[1] && t.isLocked){ got = true; if (apply){ t.isLocked = false; t.newTrick = true; } }
 		foreach (MotoControl b in bikes){
-			if (p[0] == "bike" && b.text == p[1] && b.isLocked){ b.isLocked = false; b.newBike = got = true; }
-			if (p[0] == "power" && b.upgPower == -1){ b.upgPower = 0; b.newPower = got = true; }
-			if (p[0] == "control" && b.upgControl == -1){ b.upgControl = 0; b.newControl = got = true; }
-			if (p[0] == "nitro" && b.upgNitro == -1){ b.upgNitro = 0; b.newNitro = got = true; }
-			if (p[0] == "paint" && !b.paintUnlocked) b.paintUnlocked = b.newPaint = got = true;
-			if (p[0] == "decals" && !b.decalsUnlocked) b.decalsUnlocked = b.newDecals = got = true;
-			if (p[0] == "rims" && !b.rimsUnlocked) b.rimsUnlocked = b.newRims = got = true;
+			if (p[0] == "bike" && b.text == p[1] && b.isLocked){ got = true; if (apply){ b.isLocked = false; b.newBike = true; } }
+			if (p[0] == "power" && b.upgPower == -1){ got = true; if (apply){ b.upgPower = 0; b.newPower = true; } }
+			if (p[0] == "control" && b.upgControl == -1){ got = true; if (apply){ b.upgControl = 0; b.newControl = true; } }
+			if (p[0] == "nitro" && b.upgNitro == -1){ got = true; if (apply){ b.upgNitro = 0; b.newNitro = true; } }
+			if (p[0] == "paint" && !b.paintUnlocked){ got = true; if (apply) b.paintUnlocked = b.newPaint = true; }
+			if (p[0] == "decals" && !b.decalsUnlocked){ got = true; if (apply) b.decalsUnlocked = b.newDecals = true; }
+			if (p[0] == "rims" && !b.rimsUnlocked){ got = true; if (apply) b.rimsUnlocked = b.newRims = true; }
 		}
-		if (p[0] == "armor" && opRiderArmor == -1){ opRiderArmor = 0; newArmor = got = true; }
-		if (p[0] == "nitropack" && opNitroPack == -1){ opNitroPack = 0; newNitroPack = got = true; }
-		if (p[0] == "protraining" && opFastTricks == -1){ opFastTricks = 0; newFastTricks = got = true; }
+		if (p[0] == "armor" && opRiderArmor == -1){ got = true; if (apply){ opRiderArmor = 0; newArmor = true; } }
+		if (p[0] == "nitropack" && opNitroPack == -1){ got = true; if (apply){ opNitroPack = 0; newNitroPack = true; } }
+		if (p[0] == "protraining" && opFastTricks == -1){ got = true; if (apply){ opFastTricks = 0; newFastTricks = true; } }
 		return got;
 	}
 

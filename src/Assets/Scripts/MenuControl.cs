@@ -252,13 +252,13 @@ public class MenuControl : MonoBehaviour
 
     public void butMenuBack()
     {
-        Global.instance.Save();
         if (curScreen == menuScreens.msOptions || curScreen == menuScreens.msTrack || curScreen == menuScreens.msHelp)
             SetScreen(menuScreens.msMain);
         else
             SetScreen(menuScreens.msTrack);
         if (!Global.instance.curBike.isOwned)
             SelectBike(Global.instance.bikes[0]);
+        Global.instance.Save();
     }
 
     public void butStartRace()
