@@ -6,6 +6,7 @@ public static partial class Program {
 	static MotoControl[] bikes;
 	static Rider riderPrefab;
 	static GameObject bonusText;
+	static GameObject[] trackPieces;	// the generated track's: plain, two parts, background, checkpoint
 
 	static AudioClip Clip (string name, float length = 1){ return new AudioClip (name, length); }
 
@@ -21,6 +22,9 @@ public static partial class Program {
 		jet.AddComponent<ParticleEmitter> ();
 		jet.AddComponent<AudioSource> ().clip = Clip ("nitro");
 		jet.AddComponent<Jet> ();
+		ParticleBoundary pb = jet.AddComponent<ParticleBoundary> ();
+		pb.maxDist = 3;
+		pb.clampY = 1;
 		Engine.RegisterResource ("Jet", jet);
 		GameObject title = Go ("");
 		Label (title, "lbText", "");
@@ -41,6 +45,16 @@ public static partial class Program {
 		bt.shelfOffset = 40;
 		bonusText = t.gameObject;
 		Engine.MakePrefab (bonusText);
+		trackPieces = new[] { Piece ("Plain", 10), Piece ("Jump", 20), Piece ("Bumps", 30), Rend ("Hill", 1), Cp (0).gameObject };
+		trackPieces[4].name = "Checkpoint";
+		foreach (GameObject g in trackPieces)
+			Engine.MakePrefab (g);
+	}
+
+	static GameObject Piece (string name, float length){
+		GameObject g = Rend (name, 1);
+		g.AddComponent<TrackObject> ().length = length;
+		return g;
 	}
 
 	// the bike's looks: a mesh whose vertex colours mark the paint (red colour 1, green colour 2, blue rims), wheels, places, number
@@ -90,6 +104,7 @@ public static partial class Program {
 		mesh.name = model;
 		mesh.vertices = new Vector3[4];
 		mesh.colors = new[] { new Color (1, 0, 0), new Color (0, 1, 0), Color.blue, Color.black };
+		mesh.normals = new[] { Vector3.up, Vector3.right, Vector3.up, Vector3.forward };
 		GameObject bm = Go (model);
 		BikeRoot (bm, mesh);
 		Engine.MakePrefab (bm);
@@ -114,6 +129,7 @@ public static partial class Program {
 		Body (At (g, "bodyRoot/bodyRider", 0, 0.4f));
 		BikeRoot (g, mesh);
 		g.AddComponent<ParticleManager> ();
+		Rend ("Shadow", 1, g, 0, 0.03f).AddComponent<Shadow> ().caster = body.transform;
 
 		MotoControl m = g.AddComponent<MotoControl> ();
 		m.text = text;
@@ -273,7 +289,10 @@ public static partial class Program {
 				Ch ("Win without a crash", 300, AchKinds.akNoCrashWin, 0)),
 			Lv (g, "freestyle", "Big Air", "freestyle", 2, 3, 2, true, "bike:Viper 450, trick:Superman, nitro, armor", new[] { 1000, 400, 0 },
 				Ch ("Score 5000", 300, AchKinds.akScore, 5000), Ch ("Land 10 tricks", 200, AchKinds.akTotalTricks, 10),
-				Ch ("Jump 10 m high", 200, AchKinds.akJumpHeight, 10))
+				Ch ("Jump 10 m high", 200, AchKinds.akJumpHeight, 10)),
+			Lv (g, "sprint", "Random Sprint", "sprint", 3, 1, 2, false, "", new[] { 800, 300, 0 },
+				Ch ("Finish in 3:00", 200, AchKinds.akTrackTime, -180), Ch ("Win without a crash", 300, AchKinds.akNoCrashWin, 0),
+				Ch ("Land 5 tricks", 200, AchKinds.akTotalTricks, 5))
 		};
 		gl.paintIndexes = new[] { Color.white, new Color (1, 0, 0), Color.blue, new Color (0, 1, 0), Color.yellow, Color.black };
 		gl.rimIndexes = new[] { Color.black, Color.white, new Color (1, 0, 0), Color.yellow };

@@ -38,7 +38,7 @@ public static partial class Program {
 		Prefabs ();
 		Scene ("loading", Loading);
 		Scene ("newMenu", Menu);
-		foreach (string kind in new[] { "cross", "freestyle", "tutorial" }){
+		foreach (string kind in new[] { "cross", "freestyle", "tutorial", "sprint" }){
 			string k = kind;
 			Scene (k, () => Track (k));
 		}
@@ -53,7 +53,7 @@ public static partial class Program {
 	// One command; returns what it prints:
 	//   wait s | press b | hold b | release b | axis name v | mouse x y
 	//   click what | hover what   (an object's name, or the text its label shows)
-	//   move dx dy (the player's bike, all its bodies) | show
+	//   move dx dy (the player's bike, all its bodies) | show | show name (an object by name)
 	public static string Exec (string command){
 		string[] a = command.Trim ().Split ((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
 		string arg = a.Length > 1 ? a[1].Trim () : "";
@@ -80,7 +80,7 @@ public static partial class Program {
 					g.SendMessage ("OnHover", true, SendMessageOptions.DontRequireReceiver);
 				return "";
 			case "move": return Move (new Vector3 (F (n[0]), F (n[1]), 0));
-			case "show": return Show ();
+			case "show": return arg == "" ? Show () : Describe (arg);
 		}
 		return "unknown command: " + command + "\n";
 	}
@@ -100,6 +100,33 @@ public static partial class Program {
 			s.Append ("  hud: " + string.Join (" | ", hud) + "\n");
 		return s.ToString ();
 	}
+
+	// a named object: where it is, its turn and size, and what its renderer, light, sound and particles show
+	static string Describe (string name){
+		GameObject g = GameObject.Find (name);
+		if (!g)
+			return "no object: " + name + "\n";
+		Transform t = g.transform;
+		string s = name + ": at " + V (t.position) + " turned " + V (t.eulerAngles) + " size " + V (t.localScale);
+		Renderer r = g.renderer;
+		if (r)
+			s += (r.enabled ? "" : " hidden") + " offset " + V (r.sharedMaterial.mainTextureOffset);
+		SkinnedMeshRenderer sk = r as SkinnedMeshRenderer;
+		if (sk)
+			s += " colours " + string.Join (" ", Array.ConvertAll (sk.sharedMesh.colors, c => V (new Vector3 (c.r, c.g, c.b))));
+		Light l = g.GetComponent<Light> ();
+		if (l)
+			s += " light " + l.intensity.ToString ("0.00", CultureInfo.InvariantCulture);
+		if (t.audio && t.audio.clip)
+			s += " sound " + t.audio.clip.name;
+		if (t.particleEmitter)
+			s += " particles " + t.particleEmitter.particleCount;
+		return s + "\n";
+	}
+
+	static string V (Vector2 v){ return V (new Vector3 (v.x, v.y, 0)); }
+
+	static string V (Vector3 v){ return string.Format (CultureInfo.InvariantCulture, "({0:0.00}, {1:0.00}, {2:0.00})", v.x, v.y, v.z); }
 
 	static float F (string s){ return float.Parse (s, CultureInfo.InvariantCulture); }
 

@@ -65,6 +65,16 @@ public static partial class Program {
 		return b;
 	}
 
+	// an object drawn with n blank materials
+	static GameObject Rend (string name, int n, GameObject parent = null, float x = 0, float y = 0, float z = 0){
+		GameObject g = Go (name, parent, x, y, z);
+		Material[] m = new Material[n];
+		for (int i = 0; i < n; i++)
+			m[i] = new Material ();
+		g.AddComponent<MeshRenderer> ().sharedMaterials = m;
+		return g;
+	}
+
 	static TextWithShadow Txt (GameObject parent, string name){
 		GameObject g = Go (name, parent);
 		g.AddComponent<TextMesh> ();
@@ -125,6 +135,7 @@ public static partial class Program {
 		s.spBar = Go ("", Panel (out s.twLoadingBar, true)).AddComponent<UISlicedSprite> ();
 		s.spBar.transform.localScale = new Vector3 (300, 20, 1);
 		Go ("white").AddComponent<Tween> ().gameObject.AddComponent<UISprite> ();
+		Go ("Cursor", null, 0, 0, 5).AddComponent<GUITexture> ().gameObject.AddComponent<Cursor> ();
 	}
 
 	static void Menu (){
@@ -164,7 +175,10 @@ public static partial class Program {
 		p = Panel (out m.twSideBar);
 		Label (p, "lbSideBarTitle", "");
 		m.scrollBar = Go ("Scroll Bar", p).AddComponent<UIScrollBar> ();
-		m.sideBar = m.scrollPanel = Go ("", p).AddComponent<UIDraggablePanel> ().transform;
+		UIDraggablePanel dp = Go ("", p).AddComponent<UIDraggablePanel> ();
+		dp.verticalScrollBar = m.scrollBar;
+		m.sideBar = m.scrollPanel = dp.transform;
+		Sprite (p, "SideBarBG").gameObject.AddComponent<ScrollPanelBG> ().panel = m.scrollPanel;
 
 		p = Panel (out m.twRaceMenuDown);
 		Button (p, "butStartRace", "Start race", mc);
@@ -224,6 +238,59 @@ public static partial class Program {
 		CloseAll ();
 	}
 
+	// every track's scenery: the sun, a sky that follows the camera, wind, a mill, a fire, a moving spot, a
+	// wandering projector, a plane flying by, the crowd and a parked bike lit by the sun
+	static void Scenery (){
+		GameObject sun = Go ("Sun", null, 0, 50);
+		sun.tag = "Sun";
+		sun.transform.eulerAngles = new Vector3 (60, 30, 0);
+		sun.AddComponent<Light> ().color = new Color (1, 0.95f, 0.8f);
+		Go ("Sky", null, 20, 40, 300).AddComponent<Sky> ().offsetX = 20;
+		Rend ("Wind", 1, null, 100, 2, 30).AddComponent<Wind> ().speed = 0.2f;
+		Rotation mill = Rend ("Mill", 1, null, 40, 8, 25).AddComponent<Rotation> ();
+		mill.axis = Vector3.forward;
+		mill.speed = 1;
+		Rend ("Fire", 1, null, 20, 1, 6).AddComponent<AnimatedMaterial> ().speed = 12;
+		Go ("Spot", null, 0, 8, 5).AddComponent<Light> ().gameObject.AddComponent<MovingLight> ();
+		GameObject pr = Go ("Projector", null, 10, 12, 3);
+		pr.transform.eulerAngles = new Vector3 (90, 0, 0);
+		pr.AddComponent<MovingProjector> ();
+		Proletator plane = Rend ("Plane", 3).AddComponent<Proletator> ();
+		plane.startPosMin = new Vector3 (100, 30, 80);
+		plane.startPosMax = new Vector3 (120, 40, 120);
+		plane.speedMin = 20;
+		plane.speedMax = 30;
+		plane.scaleMin = 1;
+		plane.scaleMax = 2;
+		plane.textures = new[] { new Texture (), new Texture (), new Texture () };
+		AudioClip[] cheers = { Clip ("cheer1", 3), Clip ("cheer2", 3), Clip ("cheer3", 3), Clip ("cheer4", 3) };
+		for (int i = 1; i <= 3; i++){
+			RndSound c = Go ("Crowd" + i, null, i * 30, 1, 8).AddComponent<AudioSource> ().gameObject.AddComponent<RndSound> ();
+			c.sound1 = cheers[0];
+			c.sound2 = cheers[1];
+			c.sound3 = cheers[2];
+			c.sound4 = cheers[3];
+		}
+		GameObject parked = UObject.Instantiate (bikes[2].bikeModel) as GameObject;
+		parked.name = "ParkedBike";
+		parked.transform.position = new Vector3 (-6, 0, 4);
+		MeshVertexColoring paint = parked.transform.Find ("root").gameObject.AddComponent<MeshVertexColoring> ();
+		paint.color1 = new Color (1, 0, 0);
+		paint.color2 = Color.white;
+		paint.colorObod = Color.black;
+		paint.bakeLight = true;
+	}
+
+	// the generated sprint: a plain start, then random parts each with a plain after it and a checkpoint,
+	// background pieces along it (the pieces are prefabs)
+	static void Generator (){
+		TrackGenerator gen = Go ("TrackGenerator").AddComponent<TrackGenerator> ();
+		gen.plain = trackPieces[0];
+		gen.parts = new[] { trackPieces[1], trackPieces[2] };
+		gen.fons = new[] { trackPieces[3] };
+		gen.checkpoint = trackPieces[4];
+	}
+
 	static Checkpoint Cp (float x, GameObject parent = null){
 		GameObject g = Go ("", parent, x);
 		g.tag = "Checkpoint";
@@ -239,7 +306,8 @@ public static partial class Program {
 	}
 
 	// a track: "cross" (laps: StartPos loops ahead as a TrackSection, the finish just before it),
-	// "freestyle" (runs against the clock and a rival's score) or "tutorial" (task checkpoints)
+	// "freestyle" (runs against the clock and a rival's score), "tutorial" (task checkpoints) or
+	// "sprint" (laid by a TrackGenerator)
 	static void Track (string kind){
 		bool tut = kind == "tutorial", free = kind == "freestyle";
 		GameObject mc = Go (""), p;
@@ -265,10 +333,11 @@ public static partial class Program {
 		s.light5.AddComponent<LensFlare> ();
 		s.sound1 = Clip ("startBeep", 0.3f);
 		s.sound2 = Clip ("startGo", 0.6f);
-		GameObject ground = Go ("", null, 500, -5);
+		GameObject ground = Go ("", null, 1500, -5);	// on past the longest generated track
 		ground.layer = 11;
-		ground.transform.localScale = new Vector3 (2000, 10, 20);
+		ground.transform.localScale = new Vector3 (4000, 10, 20);
 		ground.AddComponent<BoxCollider> ();
+		Scenery ();
 		if (kind == "cross"){
 			TrackSection ts = sp.AddComponent<TrackSection> ();
 			ts.isNewLap = true;
@@ -281,6 +350,10 @@ public static partial class Program {
 			Cp (50);
 			Cp (100).isFinish = true;
 			Go ("photoFlashes").AddComponent<ParticleSystem> ();
+		}
+		if (kind == "sprint"){
+			Generator ();
+			Cp (3080).isFinish = true;
 		}
 		foreach (string n in "PartsSkid PartsDirt PartsDust PartsPieces PartsSmoke".Split (' '))
 			Go (n).AddComponent<ParticleEmitter> ();

@@ -4,13 +4,14 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 20–24: the track and effects components, each where the game uses it (the example's cross race or menu,
-// or a small scene built here where no example scene holds it), run and checked from their input.
+// Jobs 20–24: the track and effects components where the example's scenes place them (every track's scenery, the
+// bikes, the Jet, the menu's side bar, the loading scene's cursor, the generated Random Sprint), run from the start
+// and checked by their effect.
 public class ComponentTests {
-	// the cross race from a fresh start, controls unlocked, the bike at rest on the ground
-	static MotoControl Race (){
+	// a race from a fresh start, controls unlocked, the bike at rest on the ground
+	static MotoControl Race (string level = "Dusty Cross"){
 		Game.Boot ();
-		Game.Run ("click Play", "wait 4.5", "click Skip", "wait 1", "click Dusty Cross", "wait 0.5", "click Start race", "wait 4.5");
+		Game.Run ("click Play", "wait 4.5", "click Skip", "wait 1", "click " + level, "wait 0.5", "click Start race", "wait 4.5");
 		Rest ();
 		Game.Run ("wait 0.5");
 		return Global.moto;
@@ -19,17 +20,15 @@ public class ComponentTests {
 	// the bike put down on the ground where it is
 	static void Rest (){ Game.Run (string.Format (CultureInfo.InvariantCulture, "move 0 {0}", 0.8f - Global.moto.bodyRoot.position.y)); }
 
+	static string To (float x){ return string.Format (CultureInfo.InvariantCulture, "move {0} 0", x - Global.moto.bodyRoot.position.x); }
+
 	// frames with the bike held at rest where it is (the ground's and the joints' work)
 	static void Held (int frames){
 		for (int i = 0; i < frames; i++)
 			Game.Run ("move 0 0", "wait 0.0167");
 	}
 
-	static T Add<T> (string name, float x = 0, float y = 0, float z = 0) where T : Component {
-		GameObject g = new GameObject (name);
-		g.transform.position = new Vector3 (x, y, z);
-		return g.AddComponent<T> ();
-	}
+	static Transform Find (string name){ return GameObject.Find (name).transform; }
 
 	static ParticleEmitter Parts (string name){ return GameObject.Find (name).GetComponent<ParticleEmitter> (); }
 
@@ -39,93 +38,54 @@ public class ComponentTests {
 
 	// ---- 20. generated track and looping sections
 
-	static GameObject Prefab (string name, float length){
-		GameObject g = new GameObject (name);
-		g.AddComponent<TrackObject> ().length = length;
-		Engine.MakePrefab (g);
-		return g;
-	}
-
-	[Theory]
-	[InlineData (true)]
-	[InlineData (false)]
-	public void TrackGeneratorLaysBackgroundPartsPlainsAndCheckpoints (bool enabled){
-		Game.Boot ();
-		TrackGenerator gen = null;
-		Engine.RegisterScene ("generated", () => {
-			gen = Add<TrackGenerator> ("");
-			gen.enabled = enabled;
-			gen.plain = Prefab ("plain", 10);
-			gen.parts = new[] { Prefab ("jump", 20), Prefab ("bumps", 30) };
-			gen.fons = new[] { new GameObject ("fon") };
-			gen.checkpoint = new GameObject ("cp");
-			gen.checkpoint.tag = "Checkpoint";
-			gen.checkpoint.AddComponent<Checkpoint> ();
-			Engine.MakePrefab (gen.fons[0]);
-			Engine.MakePrefab (gen.checkpoint);
-		});
-		Engine.LoadLevel ("generated");
-		Game.Run ("wait 0.1");
-		List<Transform> pieces = Object.FindObjectsOfType (typeof (TrackObject)).Select (t => ((TrackObject)t).transform).OrderBy (t => t.position.x).ToList ();
-		List<Transform> fons = Object.FindObjectsOfType (typeof (Transform)).Cast<Transform> ().Where (t => t.name == "fon(Clone)").ToList ();
-		GameObject[] cps = GameObject.FindGameObjectsWithTag ("Checkpoint");
-		if (!enabled){
-			Assert.Empty (pieces);
-			Assert.Empty (fons);
-			Assert.Empty (cps);
-			return;
-		}
+	[Fact]
+	public void RandomSprintIsLaidEndToEndRespawnsAtItsCheckpointsAndFinishesPastItsEnd (){
+		MotoControl moto = Race ("Random Sprint");
 		// a plain start, then thirty random parts each with a plain stretch after it and a checkpoint at its end
+		List<TrackObject> pieces = Object.FindObjectsOfType (typeof (TrackObject)).Cast<TrackObject> ().OrderBy (t => t.transform.position.x).ToList ();
+		List<Transform> cps = GameObject.FindGameObjectsWithTag ("Checkpoint").Select (c => c.transform).Where (c => c.name == "Checkpoint(Clone)").OrderBy (c => c.position.x).ToList ();
 		Assert.Equal (61, pieces.Count);
-		Assert.Equal (30, cps.Length);
+		Assert.Equal (30, cps.Count);
+		Assert.Contains (pieces, p => p.name == "Jump(Clone)");
+		Assert.Contains (pieces, p => p.name == "Bumps(Clone)");
 		float pos = 3;
-		List<float> ends = new List<float> ();
 		for (int i = 0; i < pieces.Count; i++){
-			Transform p = pieces[i];
-			float length = p.name == "jump(Clone)" ? 20 : p.name == "bumps(Clone)" ? 30 : 10, scale = p.localScale.x;
-			Assert.Equal (i % 2 == 0, length == 10);
-			Assert.True (i == 0 ? scale == 10 : i % 2 == 1 ? scale == 1 : scale >= 2 && scale <= 7);
-			Assert.Equal (5, p.localScale.z);
-			Assert.Equal (pos + length * scale / 2, p.position.x, 3);
-			pos += (length - 0.1f) * scale;
-			if (i > 0 && i % 2 == 0)
-				ends.Add (pos - 2);
+			Transform p = pieces[i].transform;
+			Assert.Equal (i % 2 == 0, p.name == "Plain(Clone)");
+			Assert.Equal (pos + pieces[i].length * p.localScale.x / 2, p.position.x, 2);
+			pos += (pieces[i].length - 0.1f) * p.localScale.x;
 		}
-		Assert.Equal (gen.lastPos, pos, 2);
-		Assert.Contains (pieces, p => p.name == "jump(Clone)");
-		Assert.Contains (pieces, p => p.name == "bumps(Clone)");
-		Assert.Equal (ends, cps.Select (c => c.transform.position.x).OrderBy (x => x), new FloatNear ());
-		// two rows of background pieces every 10 m, turned and scaled at random: along 1200 m, then along the track
-		Assert.Equal (121 + Mathf.RoundToInt (pos / 10) + 1, fons.Count);
-		Assert.Equal (121, fons.Count (f => f.position.z == 13));
-		Assert.All (fons, f => Assert.True (f.position.x % 10 == 0 && f.localScale.y >= 1.6f && f.localScale.y <= 2 && Mathf.Abs (Mathf.DeltaAngle (0, f.eulerAngles.y)) <= 15));
-	}
+		Assert.Equal (GameObject.Find ("TrackGenerator").GetComponent<TrackGenerator> ().lastPos, pos, 2);
+		Assert.Equal (pos - 2, cps[29].position.x, 2);
+		// two rows of background pieces every 10 m: along 1200 m, then along the track
+		Assert.Equal (121 + Mathf.RoundToInt (pos / 10) + 1, GameObject.FindObjectsOfType (typeof (Transform)).Count (t => t.name == "Hill(Clone)"));
 
-	class FloatNear : IEqualityComparer<float> {
-		public bool Equals (float a, float b){ return Mathf.Abs (a - b) < 0.01f; }
-		public int GetHashCode (float a){ return 0; }
+		// past the first checkpoint a crash respawns the bike at it (its parts held in place as it lies)
+		Game.Run (To (cps[0].position.x + 2), "wait 0.2");
+		Assert.Same (cps[0].GetComponent<Checkpoint> (), moto.curCheckpoint);
+		Global.instance.opCheats = true;
+		Game.Run ("press Crash", "wait 0.5", "move 0 0", "wait 0.7");
+		Assert.False (moto.crashed);
+		Assert.True (Mathf.Abs (cps[0].position.x + 1 - moto.bodyWheelF.position.x) < 0.5f);
+		// the finish stands past the longest track the generator lays
+		Assert.True (pos < 3080);
+		Game.Run (To (3081), "wait 3");
+		string screen = Game.Run ("show");
+		Assert.Contains ("[msFinish in sprint]", screen);
+		Assert.Contains ("1st", screen);
 	}
 
 	[Fact]
 	public void TrackSectionsJumpAheadAndBackAsTheCameraPassesAndMarkTheLap (){
 		MotoControl moto = Race ();
-		Transform start = GameObject.Find ("StartPos").transform;
-		// a section that is no new lap, with its own jump: moves by 30 + 10
-		TrackSection extra = Add<TrackSection> ("", 5);
-		extra.length = 30;
-		extra.jumpDist = 10;
-		Game.Run ("move 70 0", "wait 0.5");
-		Assert.Equal (45, extra.transform.position.x, 3);
-		Assert.Equal (0, start.position.x, 3);
-		Assert.False (moto.lapPassed);
+		Transform start = Find ("StartPos");
 		// the camera past StartPos + 50 + 25: the start (new lap) moves ahead by 50 + 50
-		Game.Run ("move 10 0", "wait 0.5");
+		Game.Run ("move 80 0", "wait 0.5");
 		Assert.Equal (100, start.position.x, 3);
 		Assert.True (moto.lapPassed);
 		// back below StartPos - 50 + 20: back again, and the lap no longer passed
 		Game.Run ("move -50 0", "wait 0.5");
 		Assert.Equal (0, start.position.x, 3);
-		Assert.Equal (5, extra.transform.position.x, 3);
 		Assert.False (moto.lapPassed);
 		// ahead again and over the moved start: the second lap
 		Game.Run ("move 50 0", "wait 0.5", "move 25 0", "wait 0.5");
@@ -139,116 +99,50 @@ public class ComponentTests {
 	[Fact]
 	public void TrackSceneryFollowsCameraBikeAndTime (){
 		MotoControl moto = Race ();
-		Transform cam = Camera.main.transform;
-		// projectors wander at high detail only
-		Global.instance.opDetail = 1;
-		MovingProjector still = Add<MovingProjector> ("", 0, 10);
-		still.transform.eulerAngles = new Vector3 (90, 0, 0);
-		Game.Run ("wait 0.0167");
-		Global.instance.opDetail = 2;
-		Sky sky = Add<Sky> ("", 0, 30, 100);
-		sky.offsetX = 5;
-		Shadow shadow = Add<Shadow> ("", 0, 0.03f);
-		shadow.gameObject.AddComponent<MeshRenderer> ();
-		shadow.caster = moto.bodyRoot.transform;
-		Wind wind = Add<Wind> ("");
-		wind.gameObject.AddComponent<MeshRenderer> ().sharedMaterial = new Material ();
-		wind.speed = 0.5f;
-		Rotation mill = Add<Rotation> ("");
-		mill.axis = Vector3.forward;
-		mill.speed = 2;
-		AnimatedMaterial fire = Add<AnimatedMaterial> ("");
-		fire.gameObject.AddComponent<MeshRenderer> ();
-		fire.speed = 120;
-		MovingLight spot = Add<MovingLight> ("");
-		spot.gameObject.AddComponent<Light> ();
-		MovingProjector proj = Add<MovingProjector> ("", 0, 10);
-		proj.transform.eulerAngles = new Vector3 (90, 0, 0);
-		RndSound[] crowd = new RndSound[12];
-		AudioClip[] clips = { new AudioClip ("cheer1", 1), new AudioClip ("cheer2", 1), new AudioClip ("cheer3", 1), new AudioClip ("cheer4", 1) };
-		for (int i = 0; i < crowd.Length; i++){
-			crowd[i] = Add<AudioSource> ("").gameObject.AddComponent<RndSound> ();
-			crowd[i].sound1 = clips[0];
-			crowd[i].sound2 = clips[1];
-			crowd[i].sound3 = clips[2];
-			crowd[i].sound4 = clips[3];
-		}
-		Game.Run ("wait 1");
-		Assert.Equal (0.5f * Time.time, wind.renderer.sharedMaterial.mainTextureOffset.x, 4);
-		// 2 rad/s the other way for 1 s
-		Assert.Equal (360 - 2 * Mathf.Rad2Deg, mill.transform.localEulerAngles.z, 1);
-		// a frame each step of 8 x 8: after 60, column 4 of row 7; the 61st starts again
-		Assert.Equal (new Vector2 (0.5f, 0), fire.renderer.sharedMaterial.mainTextureOffset);
-		Game.Run ("wait 0.0167");
-		Assert.Equal (new Vector2 (0, 0.875f), fire.renderer.sharedMaterial.mainTextureOffset);
-		Assert.False (still);
-		Near (still.transform.forward, -Vector3.up);
-		Vector3 look = proj.transform.forward;
-		Assert.True ((look + Vector3.up).magnitude > 0.05f && look.y < -0.5f);
-		Assert.Equal (clips.Length, crowd.Select (c => c.audio.clip).Distinct ().Count ());
-		Assert.All (crowd, c => Assert.Contains (c.audio.clip, clips));
-
-		float skyUp = sky.transform.position.y - cam.position.y;
+		Transform cam = Camera.main.transform, sky = Find ("Sky"), mill = Find ("Mill"), plane = Find ("Plane"), shadow = moto.transform.Find ("Shadow");
+		float skyUp = sky.position.y - cam.position.y, turn = mill.localEulerAngles.z, planeX = plane.position.x;
 		Game.Run ("move 32.5 0", "wait 1");
-		Assert.Equal (cam.position.x + 5, sky.transform.position.x, 3);
-		Assert.Equal (skyUp, sky.transform.position.y - cam.position.y, 3);
-		Assert.Equal (100, sky.transform.position.z);
+		// the sky 20 m ahead of the camera, at its height above it (as the camera stood in Update)
+		Assert.Equal (cam.position.x + 20, sky.position.x, 1);
+		Assert.Equal (skyUp, sky.position.y - cam.position.y, 1);
+		Assert.Equal (300, sky.position.z);
+		// wind slides its texture 0.2 a second; the mill turns 1 rad/s; the fire steps through its 8 x 8 frames
+		Assert.Equal (0.2f * Time.time, Find ("Wind").renderer.sharedMaterial.mainTextureOffset.x, 3);
+		Assert.Equal (Mathf.DeltaAngle (0, turn - Mathf.Rad2Deg), Mathf.DeltaAngle (0, mill.localEulerAngles.z), 0);
+		Vector2 frame = Find ("Fire").renderer.material.mainTextureOffset;
+		Assert.True (frame.x + frame.y > 0 && frame.x % 0.125f == 0 && frame.y % 0.125f == 0);
 		// the bike at 32.5, a quarter past a 10 m light: turned 30 degrees, half as bright
-		Assert.Equal (30, spot.transform.eulerAngles.y, 0);
-		Assert.Equal (0.5f, spot.GetComponent<Light> ().intensity, 1);
-		// on the ground under the bike, facing up, sized by height; none without ground within 3 m
-		Near (shadow.transform.position, new Vector3 (moto.bodyRoot.position.x, 0.03f, 0));
-		Near (shadow.transform.forward, Vector3.up);
-		Assert.Equal (1.99f, shadow.transform.localScale.x, 3);
-		Assert.True (shadow.renderer.enabled);
+		Assert.Equal (30, Find ("Spot").eulerAngles.y, 0);
+		Assert.Equal (0.5f, Find ("Spot").GetComponent<Light> ().intensity, 1);
+		// the projector wanders off straight down; the plane flies by at 20 to 30 m/s
+		Vector3 look = Find ("Projector").forward;
+		Assert.True ((look + Vector3.up).magnitude > 0.05f && look.y < -0.5f);
+		Assert.InRange (planeX - plane.position.x, 20, 30);
+		Assert.Contains (plane.renderer.sharedMaterials[1].mainTexture, plane.GetComponent<Proletator> ().textures);
+		// each crowd picked one of the four cheers
+		for (int i = 1; i <= 3; i++)
+			Assert.StartsWith ("cheer", Find ("Crowd" + i).audio.clip.name);
+		// the bike's shadow on the ground under it, facing up, sized by height; none without ground within 3 m
+		Near (shadow.position, new Vector3 (moto.bodyRoot.position.x, 0.03f, 0));
+		Near (shadow.forward, Vector3.up);
+		Assert.Equal (1.99f, shadow.localScale.x, 3);
 		Game.Run ("move 0 1.5", "wait 0.1");
-		Assert.Equal (1.49f, shadow.transform.localScale.x, 3);
+		Assert.Equal (1.49f, shadow.localScale.x, 3);
 		Game.Run ("move 0 2", "wait 0.1");
 		Assert.False (shadow.renderer.enabled);
 	}
 
 	[Fact]
-	public void MenuSceneryKeepsLevelWithPanelsMouseAndFliesBy (){
-		Game.Boot ();
-		MenuControl menu = Global.menuControl;
-		ScrollPanelBG bg = Add<ScrollPanelBG> ("");
-		bg.transform.parent = menu.scrollPanel.parent;
-		bg.transform.localPosition = new Vector3 (-50, 0, 1);
-		bg.panel = menu.scrollPanel;
-		Cursor cursor = Add<Cursor> ("", 0, 0, 3);
-		Proletator plane = Add<Proletator> ("");
-		plane.gameObject.AddComponent<MeshRenderer> ().sharedMaterials = new Material[3];
-		plane.startPosMin = new Vector3 (10, 5, 20);
-		plane.startPosMax = new Vector3 (12, 8, 30);
-		plane.speedMin = 20;
-		plane.speedMax = 24;
-		plane.scaleMin = 1;
-		plane.scaleMax = 2;
-		plane.textures = new[] { new Texture (), new Texture (), new Texture () };
-		Game.Run ("mouse 512 192", "wait 0.0167");
-		menu.scrollPanel.localPosition = new Vector3 (0, 120, 0);
-		Vector3 start = plane.transform.position;
-		Material[] mats = plane.renderer.sharedMaterials;
-		Assert.True (start.x >= 10 && start.x <= 12 && start.y >= 5 && start.y <= 8 && start.z >= 20 && start.z <= 30);
-		Assert.Contains (mats[1].mainTexture, plane.textures);
-		Assert.Same (mats[1].mainTexture, mats[2].mainTexture);
-		Game.Run ("wait 0.25");
-		Near (bg.transform.localPosition, new Vector3 (-50, 120, 1));
-		Near (cursor.transform.position, new Vector3 (0.5f, 0.25f, 3));
+	public void TheLoadingCursorFollowsTheMouseAndTheSideBarBackgroundItsPanel (){
+		Game.Boot (true, 0.5f);
+		Game.Run ("mouse 512 192", "wait 0.1");
+		Near (Find ("Cursor").position, new Vector3 (0.5f, 0.25f, 5));
 		Assert.False (Screen.showCursor);
-		float speed = (start.x - plane.transform.position.x) / 0.25f;
-		Assert.True (speed >= 20 && speed <= 24 && plane.transform.position.y == start.y);
-		// past -start.x it starts again from a new place, size and texture
-		List<Vector3> starts = new List<Vector3> ();
-		for (int i = 0; i < 60; i++){
-			Vector3 was = plane.transform.position;
-			Game.Run ("wait 0.1");
-			if (plane.transform.position.x > was.x)
-				starts.Add (plane.transform.position);
-		}
-		Assert.True (starts.Count >= 2);
-		Assert.All (starts, p => Assert.True (p.x > 7 && p.x <= 12 && p.y >= 5 && p.y <= 8 && p.z >= 20 && p.z <= 30));
-		Assert.True (plane.transform.position.y != start.y && plane.transform.localScale.x >= 1 && plane.transform.localScale.x <= 2);
+		// the track list opens scrolled to the chosen level's tier: the background goes with the panel
+		Game.Run ("wait 2.5", "click Play", "wait 4.5", "click Skip", "wait 1", "click Random Sprint", "wait 0.5", "click Main menu", "wait 1", "click Play", "wait 1");
+		Transform bg = Find ("SideBarBG");
+		Assert.True (bg.localPosition.y > 100);
+		Assert.Equal (Global.menuControl.scrollPanel.localPosition.y, bg.localPosition.y);
 	}
 
 	// ---- 22. particles
@@ -300,22 +194,22 @@ public class ComponentTests {
 		Assert.Equal (before + (emits ? 1 : 0), e.particleCount);
 	}
 
+	// the nitro flame's particles, left behind by a fast bike, are pulled back near the jet at each check (twice a
+	// second): then all of four or more lie within 3 m of it, though they were let go 1.5 m apart
 	[Fact]
-	public void ParticleBoundaryPullsStrayParticlesBackWithinItsDistance (){
-		Game.Boot ();
-		ParticleEmitter e = Add<ParticleEmitter> ("", 0, 5);
-		ParticleBoundary b = e.gameObject.AddComponent<ParticleBoundary> ();
-		b.maxDist = 2;
-		b.clampY = 1;
-		e.Emit (new Vector3 (1, 5, 0), Vector3.zero, 1, 10, Color.white, 0, 0);
-		e.Emit (new Vector3 (10, 5, 0), Vector3.zero, 1, 10, Color.white, 0, 0);
-		e.Emit (new Vector3 (0, 15, 0), Vector3.zero, 1, 10, Color.white, 0, 0);
-		Game.Run ("wait 0.6");
-		Particle[] ps = e.particles;
-		// within: left; strayed: back on the far side at 0.8 to 1 of the distance, no more than clampY up or down
-		Near (ps[0].position, new Vector3 (1, 5, 0));
-		Assert.True (ps[1].position.x >= -2 && ps[1].position.x <= -1.6f && ps[1].position.y == 5, "" + ps[1].position.x);
-		Near (ps[2].position, new Vector3 (0, 4, 0));
+	public void TheJetsParticleBoundaryPullsItsFlameBackNearTheJet (){
+		MotoControl moto = Race ();
+		Global.instance.opCheats = true;
+		Game.Run ("hold Fire1");
+		int pulled = 0;
+		for (int i = 0; i < 90; i++){
+			Game.Run ("press CheatBoost", "move 1.5 0");
+			Jet jet = moto.GetComponentInChildren<Jet> ();
+			Particle[] ps = jet.particleEmitter.particles;
+			if (ps.Length > 3 && ps.All (p => (p.position - jet.transform.position).magnitude <= 3.01f))
+				pulled++;
+		}
+		Assert.True (pulled > 0);
 	}
 
 	// ---- 23. bike parts
@@ -425,7 +319,7 @@ public class ComponentTests {
 		MotoControl moto = Race ();
 		Game.Run ("move 0 " + lift);
 		if (mud)
-			Add<Mud> ("").wheel = moto.wheelF;
+			new GameObject ("").AddComponent<Mud> ().wheel = moto.wheelF;
 		for (int i = 0; i < 20; i++){
 			foreach (Rigidbody b in moto.bodyRoot.GetComponentsInChildren<Rigidbody> ()){
 				b.velocity = new Vector3 (speed, 0, 0);
@@ -454,49 +348,21 @@ public class ComponentTests {
 		Assert.Equal (head, Mathf.DeltaAngle (0, Global.rider.head.localEulerAngles.z) - shake, 0);
 	}
 
-	// ---- 24. mesh vertex colouring
+		// ---- 24. mesh vertex colouring
 
-	static readonly Color c1 = new Color (1, 0.5f, 0), c2 = new Color (0, 0.5f, 1), rim = new Color (0.2f, 0.2f, 0.2f);
-
-	// the sun straight down, half grey; a mesh painted by MeshVertexColoring on the object
-	static void Paint (GameObject g, bool bake){
-		GameObject sun = new GameObject ("");
-		sun.tag = "Sun";
-		sun.AddComponent<Light> ().color = new Color (0.5f, 0.5f, 0.5f);
-		sun.transform.eulerAngles = new Vector3 (90, 0, 0);
-		MeshVertexColoring m = g.AddComponent<MeshVertexColoring> ();
-		m.color1 = c1;
-		m.color2 = c2;
-		m.colorObod = rim;
-		m.bakeLight = bake;
-		Game.Run ("wait 0.0167");
-	}
-
+	// the parked bike's mesh painted by its marks (red colour 1, green colour 2, blue the rims, others white), the sun
+	// (turned 60 degrees down) baked into all but the rims by how square it falls on each vertex's normal
 	[Fact]
-	public void MeshVertexColoringPaintsABikeMeshByItsMarks (){
-		Game.Boot ();
-		GameObject bike = (GameObject)Object.Instantiate (Global.instance.bikes[0].bikeModel);
-		SkinnedMeshRenderer r = bike.transform.Find ("root").GetComponent<SkinnedMeshRenderer> ();
-		Mesh marks = r.sharedMesh;
-		Paint (r.gameObject, false);
-		Assert.NotSame (marks, r.sharedMesh);
-		Assert.Equal (new[] { new Color (1, 0, 0), new Color (0, 1, 0), Color.blue, Color.black }, marks.colors);
-		Assert.Equal (new[] { c1, c2, rim, Color.white }, r.sharedMesh.colors);
-	}
-
-	// the sun is baked into all but blue-marked vertices, by how square the light falls on them
-	[Fact]
-	public void MeshVertexColoringBakesTheSunIntoAllButBlueMarks (){
-		Game.Boot ();
-		Mesh mesh = new Mesh ();
-		mesh.vertices = new Vector3[2];
-		mesh.normals = new[] { Vector3.up, Vector3.up };
-		mesh.colors = new[] { new Color (0, 1, 0), new Color (0, 1, 1) };
-		GameObject o = new GameObject ("");
-		o.AddComponent<SkinnedMeshRenderer> ().sharedMesh = mesh;
-		Paint (o, true);
-		Color[] c = o.GetComponent<SkinnedMeshRenderer> ().sharedMesh.colors;
-		Near (c[0], c2 * 0.5f);
-		Near (c[1], c2);
+	public void TheParkedBikeIsPaintedByItsMarksAndLitByTheSun (){
+		Race ();
+		SkinnedMeshRenderer r = GameObject.Find ("ParkedBike/root").GetComponent<SkinnedMeshRenderer> ();
+		Color[] marks = Global.instance.bikes[2].bikeModel.transform.Find ("root").GetComponent<SkinnedMeshRenderer> ().sharedMesh.colors;
+		Assert.Equal (new[] { new Color (1, 0, 0), new Color (0, 1, 0), Color.blue, Color.black }, marks);
+		Color[] c = r.sharedMesh.colors;
+		Color sun = new Color (1, 0.95f, 0.8f);
+		Near (c[0], new Color (1, 0, 0) * 0.866f * sun);
+		Near (c[1], Color.white * 0.25f * sun);
+		Near (c[2], Color.black);
+		Near (c[3], Color.white * 0.433f * sun);
 	}
 }

@@ -9,12 +9,12 @@ using Xunit;
 static class Game {
 	public static readonly string PrefsFile = Path.Combine (Path.GetTempPath (), "moto-tests-" + System.Environment.ProcessId + ".prefs");
 
-	// boots into the main menu; fresh: progress erased first
-	public static void Boot (bool fresh = true){
+	// boots into the main menu (or runs the loading scene for less than its 3 s); fresh: progress erased first
+	public static void Boot (bool fresh = true, float wait = 3){
 		if (fresh)
 			File.Delete (PrefsFile);
 		Program.Boot (PrefsFile);
-		Program.Exec ("wait 3");
+		Program.Exec ("wait " + wait.ToString (System.Globalization.CultureInfo.InvariantCulture));
 	}
 
 	// runs the commands, returns what they print
