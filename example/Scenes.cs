@@ -281,16 +281,6 @@ public static partial class Program {
 		paint.bakeLight = true;
 	}
 
-	// the generated sprint: a plain start, then random parts each with a plain after it and a checkpoint,
-	// background pieces along it (the pieces are prefabs)
-	static void Generator (){
-		TrackGenerator gen = Go ("TrackGenerator").AddComponent<TrackGenerator> ();
-		gen.plain = trackPieces[0];
-		gen.parts = new[] { trackPieces[1], trackPieces[2] };
-		gen.fons = new[] { trackPieces[3] };
-		gen.checkpoint = trackPieces[4];
-	}
-
 	static Checkpoint Cp (float x, GameObject parent = null){
 		GameObject g = Go ("", parent, x);
 		g.tag = "Checkpoint";
@@ -352,8 +342,15 @@ public static partial class Program {
 			Go ("photoFlashes").AddComponent<ParticleSystem> ();
 		}
 		if (kind == "sprint"){
-			Generator ();
-			Cp (3080).isFinish = true;
+			TrackGenerator gen = Go ("TrackGenerator").AddComponent<TrackGenerator> ();
+			gen.plain = trackPieces[0];
+			gen.parts = new[] { trackPieces[1], trackPieces[2] };
+			gen.fons = new[] { trackPieces[3] };
+			gen.checkpoint = trackPieces[4];
+			// the finish past the longest track it lays: 3 + 9.9 x 10, then 30 x (29.9 + 9.9 x 7) at most
+			Checkpoint f = Cp (3080);
+			f.isFinish = true;
+			f.gameObject.name = "Finish";
 		}
 		foreach (string n in "PartsSkid PartsDirt PartsDust PartsPieces PartsSmoke".Split (' '))
 			Go (n).AddComponent<ParticleEmitter> ();
