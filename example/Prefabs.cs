@@ -107,6 +107,10 @@ public static partial class Program {
 		mesh.normals = new[] { Vector3.up, Vector3.right, Vector3.up, Vector3.forward };
 		GameObject bm = Go (model);
 		BikeRoot (bm, mesh);
+		MeshVertexColoring paint = bm.transform.Find ("root").gameObject.AddComponent<MeshVertexColoring> ();	// a rival's colours
+		paint.color1 = jet;
+		paint.colorObod = Color.black;
+		paint.bakeLight = true;
 		Engine.MakePrefab (bm);
 
 		GameObject g = Go ("");

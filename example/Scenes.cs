@@ -239,7 +239,7 @@ public static partial class Program {
 	}
 
 	// every track's scenery: the sun, a sky that follows the camera, wind, a mill, a fire, a moving spot, a
-	// wandering projector, a plane flying by, the crowd and a parked bike lit by the sun
+	// wandering projector, a plane flying by and the crowd
 	static void Scenery (){
 		GameObject sun = Go ("Sun", null, 0, 50);
 		sun.tag = "Sun";
@@ -271,14 +271,6 @@ public static partial class Program {
 			c.sound3 = cheers[2];
 			c.sound4 = cheers[3];
 		}
-		GameObject parked = UObject.Instantiate (bikes[2].bikeModel) as GameObject;
-		parked.name = "ParkedBike";
-		parked.transform.position = new Vector3 (-6, 0, 4);
-		MeshVertexColoring paint = parked.transform.Find ("root").gameObject.AddComponent<MeshVertexColoring> ();
-		paint.color1 = new Color (1, 0, 0);
-		paint.color2 = Color.white;
-		paint.colorObod = Color.black;
-		paint.bakeLight = true;
 	}
 
 	static Checkpoint Cp (float x, GameObject parent = null){

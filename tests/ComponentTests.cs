@@ -63,7 +63,6 @@ public class ComponentTests {
 		// past the first checkpoint a crash respawns the bike at it (its parts held in place as it lies)
 		Game.Run (To (cps[0].position.x + 2), "wait 0.2");
 		Assert.Same (cps[0].GetComponent<Checkpoint> (), moto.curCheckpoint);
-		Global.instance.opCheats = true;
 		Game.Run ("press Crash", "wait 0.5", "move 0 0", "wait 0.7");
 		Assert.False (moto.crashed);
 		Assert.True (Mathf.Abs (cps[0].position.x + 1 - moto.bodyWheelF.position.x) < 0.5f);
@@ -199,7 +198,6 @@ public class ComponentTests {
 	[Fact]
 	public void TheJetsParticleBoundaryPullsItsFlameBackNearTheJet (){
 		MotoControl moto = Race ();
-		Global.instance.opCheats = true;
 		Game.Run ("hold Fire1");
 		int pulled = 0;
 		for (int i = 0; i < 90; i++){
@@ -348,19 +346,20 @@ public class ComponentTests {
 		Assert.Equal (head, Mathf.DeltaAngle (0, Global.rider.head.localEulerAngles.z) - shake, 0);
 	}
 
-		// ---- 24. mesh vertex colouring
+	// ---- 24. mesh vertex colouring
 
-	// the parked bike's mesh painted by its marks (red colour 1, green colour 2, blue the rims, others white), the sun
+	// a rival's bike painted by its marks (red colour 1, green colour 2, blue the rims, others white), the sun
 	// (turned 60 degrees down) baked into all but the rims by how square it falls on each vertex's normal
 	[Fact]
-	public void TheParkedBikeIsPaintedByItsMarksAndLitByTheSun (){
+	public void ARivalsBikeIsPaintedByItsMarksAndLitByTheSun (){
 		Race ();
-		SkinnedMeshRenderer r = GameObject.Find ("ParkedBike/root").GetComponent<SkinnedMeshRenderer> ();
-		Color[] marks = Global.instance.bikes[2].bikeModel.transform.Find ("root").GetComponent<SkinnedMeshRenderer> ().sharedMesh.colors;
+		Game.Run ("press CheatFinish", "wait 3", "click OK", "wait 1", "click Dusty Cross", "wait 0.5", "click Start race", "wait 1");
+		Opp opp = (Opp)Object.FindObjectOfType (typeof (Opp));
+		Color[] marks = Global.instance.bikes[0].bikeModel.transform.Find ("root").GetComponent<SkinnedMeshRenderer> ().sharedMesh.colors;
 		Assert.Equal (new[] { new Color (1, 0, 0), new Color (0, 1, 0), Color.blue, Color.black }, marks);
-		Color[] c = r.sharedMesh.colors;
+		Color[] c = opp.root.GetComponent<SkinnedMeshRenderer> ().sharedMesh.colors;
 		Color sun = new Color (1, 0.95f, 0.8f);
-		Near (c[0], new Color (1, 0, 0) * 0.866f * sun);
+		Near (c[0], Color.blue * 0.866f * sun);
 		Near (c[1], Color.white * 0.25f * sun);
 		Near (c[2], Color.black);
 		Near (c[3], Color.white * 0.433f * sun);

@@ -599,6 +599,9 @@ public class Global : MonoBehaviour {
 		mesh.name = "paintedMesh";
 		bike.sharedMesh = mesh;
 		bike.material.SetFloat ("_Decal", decal);
+		MeshVertexColoring own = bike.GetComponent<MeshVertexColoring> ();
+		if (own)
+			own.enabled = false;	//the player's paint, not the model's own colours
 	}
 
 	public void SetBikeNumber (GameObject bike, int number){
