@@ -11,7 +11,7 @@ using UObject = UnityEngine.Object;
 
 public static partial class Program {
 	// Commands, one a line (# comments), from the file named on the command line or from redirected standard
-	// input, after loading into the main menu. With none: shows the main menu and ends.
+	// input, from the loading scene on (`wait 3` loads into the main menu). With none: shows the main menu and ends.
 	public static void Main (string[] args){
 		string[] lines = args.Length > 0 ? File.ReadAllLines (args[0]) : Console.IsInputRedirected ? Console.In.ReadToEnd ().Split ('\n') : new string[0];
 		List<string> commands = new List<string> ();
@@ -19,9 +19,8 @@ public static partial class Program {
 			if (line.Trim () != "" && !line.Trim ().StartsWith ("#"))
 				commands.Add (line.Trim ());
 		Boot (null);
-		Exec ("wait 3");
 		if (commands.Count == 0)
-			Console.Write (Show ());
+			Console.Write (Exec ("wait 3") + Show ());
 		foreach (string c in commands){
 			Console.WriteLine ("> " + c);
 			Console.Write (Exec (c));
