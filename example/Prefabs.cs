@@ -64,9 +64,10 @@ public static partial class Program {
 		At (p, "root/number", 0.5f, 0.3f).AddComponent<TextMesh> ();
 	}
 
+	// a body joined to its parent's
 	static GameObject Body (GameObject g){
 		g.AddComponent<Rigidbody> ();
-		g.AddComponent<ConfigurableJoint> ();
+		g.AddComponent<ConfigurableJoint> ().connectedBody = g.transform.parent.GetComponent<Rigidbody> ();
 		return g;
 	}
 
@@ -76,6 +77,7 @@ public static partial class Program {
 
 	static void WheelBody (GameObject g){
 		Body (g).AddComponent<SphereCollider> ().radius = 0.35f;
+		g.GetComponent<ConfigurableJoint> ().axis = Vector3.forward;	// the axle
 		g.AddComponent<AudioSource> ();
 		Wheel w = g.AddComponent<Wheel> ();
 		w.rollSound = Clip ("roll");

@@ -53,7 +53,7 @@ public static partial class Program {
 	// One command; returns what it prints:
 	//   wait s | press b | hold b | release b | axis name v | mouse x y
 	//   click what | hover what   (an object's name, or the text its label shows)
-	//   move dx dy (the player's bike, all its bodies) | show
+	//   move dx dy (the player's bike, a metre a frame) | show
 	public static string Exec (string command){
 		string[] a = command.Trim ().Split ((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
 		string arg = a.Length > 1 ? a[1].Trim () : "";
@@ -137,36 +137,38 @@ public static partial class Program {
 		return found;
 	}
 
-	// the physics the stand-in leaves out: the bike shifts by d and comes to rest there, no lower than its rest
-	// height on the bike's (flat) ground, its bodies back in their places on it (the joints' work); the rider's
-	// bodies, once thrown off, shift with it
+	// the physics the stand-in leaves out: the bike rides d in steps of at most a metre, a frame each (each line
+	// it crosses counts), and comes to rest there
 	static string Move (Vector3 d){
-		MotoControl moto = Global.moto;
-		if (!moto)
+		if (!Global.moto)
 			return "no bike\n";
-		List<Rigidbody> bodies = new List<Rigidbody> (moto.bodyRoot.GetComponentsInChildren<Rigidbody> ());
+		int n = Math.Max (1, (int)Math.Ceiling (d.magnitude));
+		for (int i = 1; i < n && Global.moto; i++){
+			Shift (d / n);
+			Engine.Frame (1f / 60);
+		}
+		if (Global.moto)
+			Shift (d / n);
+		return "";
+	}
+
+	// the bike shifts by d and stops, no lower than its rest height on the bike's (flat) ground, where a bike not far
+	// from upright settles on both wheels; its joints hold its other bodies in their places. The rider, thrown off,
+	// shifts and stops too, no lower than the ground
+	static void Shift (Vector3 d){
+		MotoControl moto = Global.moto;
 		Vector3 p = moto.bodyRoot.position + d;
-		Transform prefab = Global.instance.curBike.transform, restRoot = prefab.Find ("bodyRoot");
+		Transform restRoot = Global.instance.curBike.transform.Find ("bodyRoot");
 		float restY = moto.transform.TransformPoint (restRoot.localPosition).y;
 		moto.bodyRoot.position = new Vector3 (p.x, Mathf.Max (p.y, restY), p.z);
-		if (p.y <= restY && Vector3.Dot (moto.bodyRoot.transform.up, Vector3.up) > 0.85f)	// a bike not far from upright settles on both wheels
+		if (p.y <= restY && Vector3.Dot (moto.bodyRoot.transform.up, Vector3.up) > 0.85f)
 			moto.bodyRoot.rotation = moto.transform.rotation * restRoot.localRotation;
-		foreach (Rigidbody b in bodies){
-			b.velocity = b.angularVelocity = Vector3.zero;
-			if (b == moto.bodyRoot)
-				continue;
-			string path = b.name;
-			for (Transform t = b.transform.parent; t != moto.transform; t = t.parent)
-				path = t.name + "/" + path;
-			Transform rest = prefab.Find (path);
-			b.transform.localPosition = rest.localPosition;
-			b.transform.localRotation = rest.localRotation;
-		}
+		moto.bodyRoot.velocity = moto.bodyRoot.angularVelocity = Vector3.zero;
 		if (Global.rider && !Global.rider.transform.parent)
 			foreach (Rigidbody b in Global.rider.GetComponentsInChildren<Rigidbody> ()){
-				b.position += d;
+				Vector3 q = b.position + d;
+				b.position = new Vector3 (q.x, Mathf.Max (q.y, moto.transform.position.y), q.z);
 				b.velocity = b.angularVelocity = Vector3.zero;
 			}
-		return "";
 	}
 }

@@ -12,9 +12,9 @@ public class ModeTests {
 	const string Played = "opPlayedTutorial\ti\t1\n";
 	const string BigAirOpen = Played + "level2.locked\ti\t0\ncurLevel\ti\t2\n";
 
-	// the cross track's two laps (the host's moves): the first lap, then on to the finish screen
+	// the cross track's two laps (the host's moves): the first lap, then on over the finish line (197) and the start's (200)
 	static readonly string[] Lap1 = { "move 30 0", "wait 0.5", "move 30 0", "wait 0.5", "move 30 0", "wait 0.5", "move 15 0", "wait 0.5" };
-	static readonly string[] Lap2 = { "move 60 0", "wait 0.5", "move 20 0", "wait 0.5", "move 12 0", "wait 2.5" };
+	static readonly string[] Lap2 = { "move 60 0", "wait 0.5", "move 20 0", "wait 0.5", "move 15 0" };
 
 	// boots on saved progress (PlayerPrefs' lines), the track screen shown
 	static void Boot (string prefs){
@@ -57,8 +57,9 @@ public class ModeTests {
 		Assert.Empty (Object.FindObjectsOfType (typeof (Opp)));
 		Game.Run (Lap1);
 		Game.Run (Lap2);
-		Game.Run ("click OK", "wait 1");
+		Game.Run ("wait 2.5", "click OK", "wait 1");
 		Start ("Dusty Cross");
+		Game.Run ("wait 0.5");
 		Opp o = (Opp)Object.FindObjectOfType (typeof (Opp));
 		Replay r = o.GetComponent<Replay> ();
 		Assert.True (r.keys.Length > 50);
@@ -71,21 +72,19 @@ public class ModeTests {
 		Assert.Matches (@"\| \d+m", s);		// the right arrow
 		Transform hud = GameObject.Find ("HUD").transform;
 		Assert.True (hud.Find ("arrowOppRight").gameObject.active && !hud.Find ("arrowOppLeft").gameObject.active);
-		s = Game.Run ("move 300 0", "wait 1.5", "show");
+		s = Game.Run ("move 150 0", "wait 0.1", "show");
 		Assert.Contains ("1 of 2", s);
 		Assert.True (G.closestDistLeft < -5);
 		Assert.Matches (@"\| \d+m", s);		// the left arrow
 		Assert.True (hud.Find ("arrowOppLeft").gameObject.active && !hud.Find ("arrowOppRight").gameObject.active);
 	}
 
-	// the recorded key keeps each wheel's own ground contact: the front wheel up, the back on the ground
+	// the recorded key keeps each wheel's own ground contact: landed nose up, the front wheel up, the back on the ground
 	[Fact]
 	public void ReplayKeyRecordsEachWheelsGround (){
 		Boot (Played);
 		Start ("Dusty Cross");
-		Game.Run ("move 10 0");
-		Moto.bodyWheelF.position += new Vector3 (0.5f, 0.2f, 0);
-		Game.Run ("wait 0.2");
+		Game.Run ("move 10 1", "axis Horizontal -1", "wait 0.2", "axis Horizontal 0", "move 0 -2", "wait 0.2");
 		G.replayManager.SaveReplay ();
 		ReplayKey k = G.replayManager.replayToSave.keys[G.replayManager.replayToSave.keys.Length - 1];
 		Assert.True (k.wheelBGround);
@@ -126,9 +125,9 @@ public class ModeTests {
 		Assert.False (rows["Win without a crash"]);
 		Game.Run ("click Resume");
 		Game.Run (Lap2);
+		Assert.Contains ("Win without a crash / Award : $300", Game.Run ("wait 0.5", "show"));
+		Assert.Contains ("Finish in 2:00 / Award : $200", Game.Run ("wait 3.5", "show"));
 		Assert.Equal (menuScreens.msFinish, M.curScreen);
-		Assert.Contains ("Win without a crash / Award : $300", Game.Run ("wait 1", "show"));
-		Assert.Contains ("Finish in 2:00 / Award : $200", Game.Run ("wait 3.25", "show"));
 		Assert.DoesNotContain ("Lead a lap / Award", Game.Run ("show"));
 		rows = Rows (M.twFinish);
 		Assert.Equal (3, rows.Count);

@@ -5,9 +5,8 @@ using UnityEngine;
 using Xunit;
 
 // Racing jobs 9-13 on Dusty Cross (2 laps, 4 racers; checkpoints at x 30 and 60, the finish 3 m before the start
-// line, which the track moves on 100 m a lap). The stand-in has no gravity, ground or joints: `move` lifts, lands and
-// carries the bike (the Move leaves it no lower than its rest on the ground), and in the air a touch of lean keeps
-// it level, or `move 0 0` puts its wheels back in their places as it turns.
+// line, which the track moves on 100 m a lap). The stand-in has no gravity: `move` lifts, lands and carries the bike
+// a metre a frame (no lower than its rest on the ground), and in the air a touch of lean keeps it level.
 public class RaceTests {
 	static MotoControl M { get { return Global.moto; } }
 
@@ -26,18 +25,17 @@ public class RaceTests {
 
 	static string Move (float dx, float dy = 0){ return string.Format (CultureInfo.InvariantCulture, "move {0} {1}", dx, dy); }
 
-	// a jump: up 3 m, the trick keys pressed, down again after `air` seconds; a touch of lean holds the bike level,
-	// its wheels put back in their places every 0.4 s
+	// a jump: up 3 m, the trick keys pressed, down again `air` seconds later (the landing's 5 frames with them); a
+	// touch of lean holds the bike level
 	static string Jump (float air, params string[] keys){
 		Game.Run ("axis Horizontal 0.01", "move 5 3");
 		foreach (string k in keys)
 			Game.Run ("press " + k, "wait 0.05");
-		for (float t = 0.05f * keys.Length; t < air - 0.01f; t += 0.4f)
-			Game.Run (string.Format (CultureInfo.InvariantCulture, "wait {0}", Mathf.Min (0.4f, air - t)), "move 0 0");
+		Game.Run (string.Format (CultureInfo.InvariantCulture, "wait {0}", air - 0.05f * keys.Length - 5 / 60f));
 		return Game.Run ("move 3 -5", "wait 0.05", "axis Horizontal 0", "show");
 	}
 
-	// up 3 m, leaning back for some seconds, the wheels put back each tenth (the joints' work): 17.5 degrees a tenth
+	// up 3 m, leaning back for some seconds, its turn stopped by `move 0 0` each tenth: 17.5 degrees a tenth
 	static void Turn (float seconds){
 		Game.Run ("move 0 3", "axis Horizontal -1");
 		for (float t = 0; t < seconds - 0.01f; t += 0.1f)
@@ -118,26 +116,35 @@ public class RaceTests {
 		Assert.Equal (JointDriveMode.None, front.angularXDrive.mode);
 		Assert.True (M.rpm > 0.4f);
 		Assert.Contains (M.bodyRoot.GetComponentsInChildren<AudioSource> (), a => a.isPlaying && a.clip.name == "engineAcc");
-		Assert.True (M.bodyRoot.angularVelocity.z < 0);	// the anti-wheelie holds the nose down
-		Game.Run ("axis Vertical -1", "wait 0.3");
+		// held 3 s: the drive spins the back wheel to full speed, the engine works at full throttle, and the bike
+		// stays level on both wheels under the anti-wheelie's push
+		Game.Run ("wait 2.7");
+		Assert.Equal (-M.targetSpeed * Mathf.Deg2Rad, M.bodyWheelB.angularVelocity.z, 3);
+		Assert.Contains (M.bodyRoot.GetComponentsInChildren<AudioSource> (), a => a.isPlaying && a.clip.name.StartsWith ("engineHigh"));
+		Assert.True (M.wheelB.inTouch && M.wheelF.inTouch && !M.crashed);
+		Assert.InRange (Mathf.DeltaAngle (0, M.bodyRoot.transform.eulerAngles.z), -3, 3);
+		Game.Run ("axis Vertical -1", "wait 0.5");
 		Assert.Equal (JointDriveMode.Velocity, front.angularXDrive.mode);
 		Assert.Equal (M.brakePower, front.angularXDrive.maximumForce);
 		Assert.True (M.rpm < 0.2f);
 		Assert.Contains (M.bodyRoot.GetComponentsInChildren<AudioSource> (), a => a.isPlaying && a.clip.name == "engineRelease");
-		Game.Run ("axis Vertical 0", "axis Horizontal -1", "wait 0.1", "axis Horizontal 0");
-		Assert.True (M.bodyRoot.centerOfMass.x > 0.05f);	// the weight goes back, the lean torque turns the bike back
+		// in the air the weight goes back and the lean torque turns the bike back
+		Game.Run ("axis Vertical 0", "move 0 3", "axis Horizontal -1", "wait 0.1", "axis Horizontal 0");
+		Assert.True (M.bodyRoot.centerOfMass.x > 0.05f);
 		Assert.True (M.bodyRoot.angularVelocity.z > 1);
-		// nitro spends the bar, fires the jet and whitens the screen; with the bar empty Fire1 does nothing
-		Game.Run ("move 0 0", "press Fire1", "wait 0.02");
+		// on the ground nitro rides the bike on, spends the bar, fires the jet and whitens the screen; with the bar
+		// empty Fire1 does nothing
+		Game.Run ("move 0 -4", "press Fire1", "wait 0.02");
 		Assert.True (M.inNitro);
 		Assert.True (M.GetComponentInChildren<Jet> ().isActive);
 		Assert.NotNull (GameObject.Find ("whitening"));
-		Game.Run ("wait 0.5", "move 0 0", "press Fire1", "wait 0.02");
+		Game.Run ("wait 0.5", "press Fire1", "wait 0.02");
 		Assert.Equal (0f, M.nitroAmount);
 		Assert.False (M.inNitro);
 		Assert.False (M.GetComponentInChildren<Jet> ().isActive);
 		Game.Run ("wait 1");
 		Assert.Equal (0f, GameObject.Find ("nitroBar").transform.localScale.x, 2);
+		Assert.True (M.bodyRoot.position.x > 5.5f && M.wheelB.inTouch && M.wheelF.inTouch && !M.crashed);
 	}
 
 	// ---- 11. tricks and bonuses
@@ -183,11 +190,11 @@ public class RaceTests {
 	[Fact]
 	public void TwoTricksInOneJumpAreACombo (){
 		Race ();
-		// the second Can Can as the first one's animation ends
-		Game.Run ("axis Horizontal 0.01", "move 5 3", "press Trick1", "wait 0.5", "move 0 0", "wait 0.5", "move 0 0", "press Trick1");
-		string s = Game.Run ("wait 0.45", "move 0 0", "wait 0.4", "move 3 -5", "wait 0.05", "axis Horizontal 0", "show");
-		Assert.Contains ("2X Can Can | Perfect landing! | 2X PRO Combo!", s);
-		Assert.Equal (1400, M.score);	// 2 x 50, perfect 20, combo 20
+		// a Can Can, then a Nac Nac as its animation ends, held level (lean and brake cancel)
+		Game.Run ("axis Horizontal -0.0099", "axis Vertical -0.01", "move 5 3", "press Trick1", "wait 1", "press Trick2");
+		string s = Game.Run ("wait 0.77", "move 3 -5", "wait 0.05", "axis Horizontal 0", "axis Vertical 0", "show");
+		Assert.Contains ("Can Can | Nac Nac | Perfect landing! | 2X PRO Combo!", s);
+		Assert.Equal (1500, M.score);	// 50 and 60, perfect 20, combo 20
 		Assert.Equal (2, M.totalLandedTricks);
 	}
 
@@ -224,7 +231,7 @@ public class RaceTests {
 
 	[Theory]
 	[InlineData ("move 1 1", 9, "9m High jump", 140)]
-	[InlineData ("move 42 0", 1, "42m Long jump", 660)]
+	[InlineData ("move 42 0", 1, "42m Long jump", 630)]
 	public void HighAndLongJumpsGiveBonuses (string step, int steps, string bonus, int score){
 		Race ();
 		Game.Run ("axis Horizontal 0.01", "move 1 1", "wait 0.05");
@@ -245,9 +252,9 @@ public class RaceTests {
 		Game.Run ("press Fire1", "wait 0.5", "move 5 0");
 		Assert.Equal (0f, M.nitroAmount);
 		Trick canCan = Array.Find (Global.rider.tricks, t => t.name == "Can Can");
-		Game.Run ("axis Horizontal 0.01", "move 5 3", "press Trick1", "wait 0.6");
+		Game.Run ("axis Horizontal 0.01", "move 5 1", "press Trick1", "wait 0.58");
 		Assert.True (canCan.active);
-		Game.Run ("move 3 -5", "wait 0.05", "axis Horizontal 0");	// down in the trick's first half
+		Game.Run ("move 0 -2", "wait 0.05", "axis Horizontal 0");	// down in the trick's first half
 		Assert.True (M.crashed);
 		Assert.False (M.controlling);
 		Assert.Null (Global.rider.transform.parent);
@@ -261,6 +268,14 @@ public class RaceTests {
 		Assert.Equal (M.boneRoot, Global.rider.transform.parent);
 		Assert.True (Mathf.Abs (Cp (30).position.x + 1 - M.bodyWheelF.position.x) < 0.5f);
 		Assert.Equal (0.5f, M.nitroAmount);
+		RidesOn ();
+	}
+
+	// on both wheels, the bike rides on under throttle for 3 s without a crash
+	static void RidesOn (){
+		Game.Run ("axis Vertical 1", "wait 3", "axis Vertical 0");
+		Assert.True (M.wheelB.inTouch && M.wheelF.inTouch && !M.crashed);
+		Assert.InRange (Mathf.DeltaAngle (0, M.bodyRoot.transform.eulerAngles.z), -3, 3);
 	}
 
 	// turned over in the air, then down: on a wheel upside down, or on the rider's back; or the fork driven up hard
@@ -287,21 +302,22 @@ public class RaceTests {
 	[Fact]
 	public void ACrashFlightScoresAndWithNoCheckpointHeRespawnsWhereHeLies (){
 		Race ();
-		// a loop too fast for the bike: the rider is thrown off backwards
-		Game.Run ("move 0 3", "axis Horizontal -1", "wait 0.3", "axis Horizontal 0");
+		// a backflip too low: the bike comes round onto the rider, who is thrown off
+		Game.Run ("move 0 0.5", "axis Horizontal -1", "wait 0.4", "axis Horizontal 0", "wait 0.2");
 		Assert.True (M.crashed);
 		Assert.Null (M.curCheckpoint);
 		string s = Game.Run ("wait 2.5", "show");
 		Assert.Contains ("m Crash Flight!", s);
 		float cam = Camera.main.transform.position.x, x = Global.rider.body.position.x;
 		Assert.True (Mathf.Abs (cam - x) < 1 && Mathf.Abs (cam - M.bodyRoot.position.x) > 5);	// the camera went with him
-		Game.Run ("move 0 -3");		// down, he lies still
+		Game.Run ("move 0 0");		// down on the ground, he lies still
 		int bonus = Mathf.RoundToInt (Vector3.Distance (Global.rider.body.position, M.crashPos) * 1.5f) * 10;
 		Game.Run ("wait 0.05");
 		Assert.Equal (bonus, M.score);
 		Game.Run ("wait 1.2");
 		Assert.True (M.controlling);
 		Assert.True (Mathf.Abs (x - M.bodyWheelF.position.x) < 0.5f);
+		RidesOn ();
 	}
 
 	// ---- 13. checkpoints, laps and finish
@@ -332,13 +348,12 @@ public class RaceTests {
 			Game.Run (Move (x - M.bodyRoot.position.x), "wait 0.1");
 			Assert.True (Cp (x).GetComponent<Checkpoint> ().isActive);
 		}
-		Game.Run ("move 37 0", "wait 0.3");	// 97: the finish line on lap 1
+		string s = Game.Run ("move 45 0", "wait 0.1", "show");	// 105: over lap 1's finish line (97) and the start line
 		Assert.False (M.finished);
-		string s = Game.Run ("move 6 0", "wait 0.1", "show");	// 103: over the start line
 		Assert.Equal (2, M.curLap);
 		Assert.Contains ("2 of 2", s);
 		Assert.Contains ("Lap time : 0:", s);
-		Game.Run ("move 94 0", "wait 0.3");	// 197: the finish line on the last lap
+		Game.Run ("move 65 0", "wait 0.3", "move 30 0", "wait 0.3");	// 200: over the finish line (197) on the last lap
 		Assert.True (M.finished);
 		Assert.False (M.controlling);
 	}

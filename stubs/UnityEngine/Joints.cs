@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's joints: they keep their settings only; the plain physics has no joints.
+// Stand-in for UnityEngine's joints: Physics.Simulate holds a body at its place on its connectedBody and runs the
+// Velocity drive of angularXDrive; the other settings are kept only.
 namespace UnityEngine {
 	public enum JointDriveMode { None, Velocity }
 	public enum ConfigurableJointMotion { Locked, Limited }
@@ -10,9 +11,12 @@ namespace UnityEngine {
 	}
 
 	public class Joint : Component {
-		public Rigidbody connectedBody;
+		public Rigidbody connectedBody;	// none: joined to the world, which the plain physics leaves out
 		public Vector3 anchor;
+		public Vector3 axis = Vector3.right;	// joint space x, in the body's space
 		public float breakForce = float.PositiveInfinity;
+		internal bool placed;
+		internal Vector3 place;	// the body's position on connectedBody, taken at the first step
 	}
 
 	public class HingeJoint : Joint {}

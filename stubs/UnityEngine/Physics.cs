@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's physics: bodies move by their velocities, overlapping colliders send contacts and triggers, rays hit boxes and spheres.
+// Stand-in for UnityEngine's physics: bodies move by their velocities, joints hold bodies together and run their
+// Velocity drives, the ground holds what stands on it, overlapping colliders send contacts and triggers, rays hit boxes and spheres.
 using System;
 using System.Collections.Generic;
 
@@ -19,6 +20,8 @@ namespace UnityEngine {
 	public static class Physics {
 		public static Vector3 gravity = new Vector3 (0, -9.81f, 0);	// kept only: no gravity here
 		static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)> ();
+		static Dictionary<Rigidbody, List<Vector3>> ground = new Dictionary<Rigidbody, List<Vector3>> ();
+		const float Skin = 0.01f;	// shapes this near touch, as PhysX's contact offset
 
 		public static bool Raycast (Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask){
 			hitInfo = new RaycastHit ();
@@ -42,34 +45,54 @@ namespace UnityEngine {
 			// each body moves from its own pose before the step; parents are set first, so a child keeps its own motion
 			bodies.Sort ((a, b) => Depth (a.transform) - Depth (b.transform));
 			Vector3[] pos = new Vector3 [bodies.Count];
-			Quaternion[] rot = new Quaternion [bodies.Count];
+			Quaternion[] rot = new Quaternion [bodies.Count], before = new Quaternion [bodies.Count];
 			for (int i = 0; i < bodies.Count; i++){
 				Rigidbody b = bodies [i];
+				Joint j = Held (b);
+				if (j != null && !j.placed){
+					j.place = j.connectedBody.transform.InverseTransformPoint (b.position);
+					j.placed = true;
+				}
 				if (!b.isKinematic){
 					b.velocity += b.dv;
 					b.angularVelocity += b.dw;
+					Drive (b);
+					Ground (b);
 				}
 				b.dv = b.dw = Vector3.zero;
 				Vector3 com = b.worldCenterOfMass, w = b.angularVelocity;
 				Quaternion turn = Quaternion.AngleAxis (w.magnitude * dt * Mathf.Rad2Deg, w);
 				pos [i] = com + b.velocity * dt + turn * (b.position - com);
 				rot [i] = turn * b.rotation;
+				before [i] = b.rotation;
 			}
 			for (int i = 0; i < bodies.Count; i++)
-				if (!bodies [i].isKinematic){
+				if (!bodies [i].isKinematic && Held (bodies [i]) == null){
 					bodies [i].position = pos [i];
 					bodies [i].rotation = rot [i];
 				}
+			// then each body held by a joint, at its place on the body it is joined to, which carries its turn
+			for (int i = 0; i < bodies.Count; i++){
+				Rigidbody b = bodies [i];
+				Joint j = Held (b);
+				if (b.isKinematic || j == null) continue;
+				Rigidbody c = j.connectedBody;
+				int k = bodies.IndexOf (c);
+				b.rotation = c.rotation * Quaternion.Inverse (k < 0 ? c.rotation : before [k]) * rot [i];
+				b.position = c.transform.TransformPoint (j.place);
+				b.velocity = c.GetPointVelocity (b.position);
+			}
 
 			List<Collider> cols = Live ();
 			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)> ();
+			ground.Clear ();
 			for (int i = 0; i < cols.Count; i++)
 				for (int j = i + 1; j < cols.Count; j++){
 					Collider a = cols [i], b = cols [j];
 					Rigidbody ra = a.body, rb = b.body;
 					bool trigger = a.isTrigger || b.isTrigger;
 					Vector3 n, p;
-					if (ra == rb || !trigger && !Moving (ra) && !Moving (rb) || !Overlap (a, b, out n, out p)) continue;
+					if (Group (ra) == Group (rb) || !trigger && !Moving (ra) && !Moving (rb) || !Overlap (a, b, out n, out p)) continue;
 					bool was = touching.Contains ((a, b)) || touching.Contains ((b, a));
 					now.Add ((a, b));
 					if (trigger){
@@ -77,12 +100,54 @@ namespace UnityEngine {
 						Send (a, "OnTriggerEnter", b);
 						Send (b, "OnTriggerEnter", a);
 					} else {
+						if (!Moving (rb)) Stand (ra, n);
+						if (!Moving (ra)) Stand (rb, -n);
 						string m = was ? "OnCollisionStay" : "OnCollisionEnter";
 						Send (a, m, Hit (b, p, n));
 						Send (b, m, Hit (a, p, -n));
 					}
 				}
 			touching = now;
+		}
+
+		// the joint that holds a body to another
+		static Joint Held (Rigidbody r){
+			Joint j = r.GetComponent<Joint> ();
+			return j != null && j.connectedBody != null ? j : null;
+		}
+
+		// bodies joined by joints, and a body in another's hierarchy (the rider while he is on the bike), are one: they don't touch
+		static Transform Group (Rigidbody r){ return r != null ? Top (r).transform.Root : null; }
+
+		// the free body that a body's joints lead to
+		static Rigidbody Top (Rigidbody r){
+			for (Joint j = Held (r); j != null; j = Held (r)) r = j.connectedBody;
+			return r;
+		}
+
+		// a Velocity drive turns its body about the joint's axis towards the target, by at most maximumForce / mass a step
+		static void Drive (Rigidbody b){
+			ConfigurableJoint j = b.GetComponent<ConfigurableJoint> ();
+			if (j == null || j.angularXDrive.mode != JointDriveMode.Velocity) return;
+			Vector3 a = b.transform.TransformDirection (j.axis).normalized;
+			float w = Vector3.Dot (b.angularVelocity, a);
+			b.angularVelocity += a * (Mathf.MoveTowards (w, j.targetAngularVelocity.x, j.angularXDrive.maximumForce / b.mass) - w);
+		}
+
+		// a free body whose colliders (its joined bodies' too) touched static ones (the ground) at the last step: it moves
+		// no further into them, and standing on two or more it doesn't turn
+		static void Ground (Rigidbody b){
+			List<Vector3> normals;
+			if (!ground.TryGetValue (b, out normals)) return;
+			foreach (Vector3 n in normals)
+				b.velocity -= n * Math.Min (0, Vector3.Dot (b.velocity, n));
+			if (normals.Count > 1) b.angularVelocity = Vector3.zero;
+		}
+
+		static void Stand (Rigidbody r, Vector3 n){
+			r = Top (r);
+			if (!ground.ContainsKey (r)) ground [r] = new List<Vector3> ();
+			ground [r].Add (n);
 		}
 
 		static int Depth (Transform t){ int d = 0; for (; t.parent != null; t = t.parent) d++; return d; }
@@ -117,7 +182,7 @@ namespace UnityEngine {
 			n = p = Vector3.zero;
 			if (sa.radius > 0 && sb.radius > 0){
 				Vector3 d = sa.center - sb.center;
-				if (d.magnitude >= sa.radius + sb.radius) return false;
+				if (d.magnitude >= sa.radius + sb.radius + Skin) return false;
 				n = d.magnitude > 1e-6f ? d.normalized : Vector3.up;
 				p = sb.center + n * sb.radius;
 				return true;
@@ -136,7 +201,7 @@ namespace UnityEngine {
 				if (l.magnitude < 1e-4f) continue;
 				l = l.normalized;
 				float o = sa.Extent (l) + sb.Extent (l) - Math.Abs (Vector3.Dot (dc, l));
-				if (o <= 0) return false;
+				if (o <= -Skin) return false;
 				if (o < best){
 					best = o;
 					n = Vector3.Dot (dc, l) < 0 ? -l : l;
@@ -151,7 +216,7 @@ namespace UnityEngine {
 			p = box.Closest (c);
 			Vector3 d = c - p;
 			n = Vector3.zero;
-			if (d.magnitude >= r) return false;
+			if (d.magnitude >= r + Skin) return false;
 			if (d.magnitude > 1e-6f){
 				n = d.normalized;
 				return true;
