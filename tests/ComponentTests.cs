@@ -99,7 +99,7 @@ public class ComponentTests {
 	public void TrackSceneryFollowsCameraBikeAndTime (){
 		MotoControl moto = Race ();
 		Transform cam = Camera.main.transform, sky = Find ("Sky"), mill = Find ("Mill"), plane = Find ("Plane"), shadow = moto.transform.Find ("Shadow");
-		float skyUp = sky.position.y - cam.position.y, turn = mill.localEulerAngles.z, planeX = plane.position.x;
+		float skyUp = sky.position.y - cam.position.y, turn = mill.localEulerAngles.z, planeX = plane.position.x, t0 = Time.time;
 		Game.Run ("move 32.5 0", "wait 1");
 		// the sky 20 m ahead of the camera, at its height above it (as the camera stood in Update)
 		Assert.Equal (cam.position.x + 20, sky.position.x, 1);
@@ -107,7 +107,7 @@ public class ComponentTests {
 		Assert.Equal (300, sky.position.z);
 		// wind slides its texture 0.2 a second; the mill turns 1 rad/s; the fire steps through its 8 x 8 frames
 		Assert.Equal (0.2f * Time.time, Find ("Wind").renderer.sharedMaterial.mainTextureOffset.x, 3);
-		Assert.Equal (Mathf.DeltaAngle (0, turn - Mathf.Rad2Deg), Mathf.DeltaAngle (0, mill.localEulerAngles.z), 0);
+		Assert.Equal (Mathf.DeltaAngle (0, turn - (Time.time - t0) * Mathf.Rad2Deg), Mathf.DeltaAngle (0, mill.localEulerAngles.z), 0);
 		Vector2 frame = Find ("Fire").renderer.material.mainTextureOffset;
 		Assert.True (frame.x + frame.y > 0 && frame.x % 0.125f == 0 && frame.y % 0.125f == 0);
 		// the bike at 32.5, a quarter past a 10 m light: turned 30 degrees, half as bright
@@ -116,7 +116,7 @@ public class ComponentTests {
 		// the projector wanders off straight down; the plane flies by at 20 to 30 m/s
 		Vector3 look = Find ("Projector").forward;
 		Assert.True ((look + Vector3.up).magnitude > 0.05f && look.y < -0.5f);
-		Assert.InRange (planeX - plane.position.x, 20, 30);
+		Assert.InRange ((planeX - plane.position.x) / (Time.time - t0), 20, 30);
 		Assert.Contains (plane.renderer.sharedMaterials[1].mainTexture, plane.GetComponent<Proletator> ().textures);
 		// each crowd picked one of the four cheers
 		for (int i = 1; i <= 3; i++)
