@@ -228,7 +228,7 @@ public class ComponentTests {
 	}
 
 	[Fact]
-	public void BikePartsSoundShakeGripCarryTheRiderAndDriveRivals (){
+	public void BikePartsSoundShakeGripAndCarryTheRider (){
 		MotoControl moto = Race ();
 		Rider rider = Global.rider;
 		Transform fork = moto.bodySuspF.transform, back = moto.bodySuspB.transform;
@@ -273,32 +273,41 @@ public class ComponentTests {
 		Assert.Equal ("skid", moto.bodyWheelB.audio.clip.name);
 		Assert.True (moto.bodyWheelB.audio.isPlaying);
 		Assert.False (moto.crashed);
+	}
 
-		// a rival, as the race sets one up (a replay without its bike rides the first): its wheels turn by their
-		// speed and blur when fast, its jet fires with nitro
-		GameObject g = new GameObject ("opp");
-		g.transform.position = moto.bodyRoot.position + new Vector3 (5, 0, 2);
-		Opp opp = g.AddComponent<Opp> ();
-		opp.Init (null);
-		Assert.Equal ("rookie(Clone)", opp.bike.name);
-		Game.Run ("wait 0.0167");
-		int skid = Parts ("PartsSkid").particleCount, dust = Parts ("PartsDust").particleCount;
-		Quaternion b0 = opp.wheelB.localRotation, f0 = opp.wheelF.localRotation;
-		opp.wheelBAngSpeed = 20;
-		opp.wheelFAngSpeed = 5;
-		opp.wheelBGround = opp.wheelFGround = true;
-		opp.inNitro = true;
-		Game.Run ("wait 0.5");
-		Assert.Equal (Quaternion.Euler (0, 0, 10 * Mathf.Rad2Deg).eulerAngles.z, (opp.wheelB.localRotation * Quaternion.Inverse (b0)).eulerAngles.z, 0);
-		Assert.Equal (2.5f * Mathf.Rad2Deg, (opp.wheelF.localRotation * Quaternion.Inverse (f0)).eulerAngles.z, 0);
-		Assert.Same (moto.matWheelBlur, opp.wheelB.Find ("wheelRear_left").renderer.sharedMaterial);
-		Assert.Same (moto.matWheel, opp.wheelF.Find ("wheelFront_left").renderer.sharedMaterial);
-		Assert.True (Parts ("PartsSkid").particleCount > skid && Parts ("PartsDust").particleCount > dust);
+	// a ride recorded with gas, then nitro, to the finish; Dusty Cross started again: its rival at the green light
+	static Opp Rival (){
+		Race ();
+		Game.Run ("axis Vertical 1", "wait 1", "press CheatBoost", "press Fire1", "wait 1", "axis Vertical 0", "press CheatFinish", "wait 3",
+			"click OK", "wait 1", "click Dusty Cross", "wait 0.5", "click Start race", "wait 4.5");
+		return (Opp)Object.FindObjectOfType (typeof (Opp));
+	}
+
+	// the rival rides the recording: its back wheel turns by its speed and blurs when fast, throws skid and dust,
+	// and its jet fires with the nitro
+	[Fact]
+	public void ARivalsWheelsAndJetFollowItsRide (){
+		Opp opp = Rival ();
+		MotoControl moto = Global.moto;
+		Renderer rim = opp.wheelB.Find ("wheelRear_left").renderer;
 		Jet jet = opp.GetComponentInChildren<Jet> ();
-		Assert.True (jet.isActive && jet.audio.isPlaying && jet.GetComponent<ParticleEmitter> ().particleCount > 0);
-		opp.inNitro = false;
+		int skid = Parts ("PartsSkid").particleCount, dust = Parts ("PartsDust").particleCount;
+		bool fired = false;
+		while (opp.wheelBAngSpeed < 40)
+			Game.Run ("wait 0.0167");
+		Quaternion b0 = opp.wheelB.localRotation;
 		Game.Run ("wait 0.0167");
+		Assert.Equal (opp.wheelBAngSpeed * Time.deltaTime * Mathf.Rad2Deg, (opp.wheelB.localRotation * Quaternion.Inverse (b0)).eulerAngles.z, 1);
+		Assert.Same (moto.matWheelBlur, rim.sharedMaterial);
+		for (int i = 0; i < 60; i++){
+			Game.Run ("wait 0.0167");
+			fired |= jet.isActive && jet.audio.isPlaying && jet.particleEmitter.particleCount > 0;
+		}
+		Assert.True (fired);
 		Assert.False (jet.isActive || jet.audio.isPlaying);
+		Assert.True (Parts ("PartsSkid").particleCount > skid && Parts ("PartsDust").particleCount > dust);
+		Game.Run ("wait 1.5");
+		Assert.Same (moto.matWheel, rim.sharedMaterial);
 	}
 
 	// a dirt patch tells the wheel it is in dirt each physics step (as a trigger's stay would)
@@ -352,9 +361,7 @@ public class ComponentTests {
 	// (turned 60 degrees down) baked into all but the rims by how square it falls on each vertex's normal
 	[Fact]
 	public void ARivalsBikeIsPaintedByItsMarksAndLitByTheSun (){
-		Race ();
-		Game.Run ("press CheatFinish", "wait 3", "click OK", "wait 1", "click Dusty Cross", "wait 0.5", "click Start race", "wait 1");
-		Opp opp = (Opp)Object.FindObjectOfType (typeof (Opp));
+		Opp opp = Rival ();
 		Color[] marks = Global.instance.bikes[0].bikeModel.transform.Find ("root").GetComponent<SkinnedMeshRenderer> ().sharedMesh.colors;
 		Assert.Equal (new[] { new Color (1, 0, 0), new Color (0, 1, 0), Color.blue, Color.black }, marks);
 		Color[] c = opp.root.GetComponent<SkinnedMeshRenderer> ().sharedMesh.colors;
