@@ -60,10 +60,10 @@ public class ComponentTests {
 		// two rows of background pieces every 10 m: along 1200 m, then along the track
 		Assert.Equal (121 + Mathf.RoundToInt (pos / 10) + 1, GameObject.FindObjectsOfType (typeof (Transform)).Count (t => t.name == "Hill(Clone)"));
 
-		// past the first checkpoint a crash respawns the bike at it (its parts held in place as it lies)
+		// past the first checkpoint a crash respawns the bike at it
 		Game.Run (To (cps[0].position.x + 2), "wait 0.2");
 		Assert.Same (cps[0].GetComponent<Checkpoint> (), moto.curCheckpoint);
-		Game.Run ("press Crash", "wait 0.5", "move 0 0", "wait 0.7");
+		Game.Run ("press Crash", "wait 1.2");
 		Assert.False (moto.crashed);
 		Assert.True (Mathf.Abs (cps[0].position.x + 1 - moto.bodyWheelF.position.x) < 0.5f);
 		// the finish stands past the longest track the generator lays

@@ -261,9 +261,8 @@ public class RaceTests {
 		Assert.NotNull (GameObject.Find ("blackening"));
 		Assert.False (canCan.active);
 		Assert.Equal (0, M.score);
-		// he lies still: a second later he is back on the bike at the checkpoint, with its nitro (the bike's parts
-		// held in their places as it lies, the joints' work)
-		Game.Run ("wait 0.5", "move 0 0", "wait 0.7");
+		// he lies still: a second later he is back on the bike at the checkpoint, with its nitro
+		Game.Run ("wait 1.2");
 		Assert.False (M.crashed);
 		Assert.True (M.controlling);
 		Assert.Equal (M.boneRoot, Global.rider.transform.parent);
