@@ -300,7 +300,11 @@ public class ModeTests {
 	public void RestartKeyAndTheCheats (){
 		Boot (Played);
 		Start ("Dusty Cross");
+		G.opCheats = false;
 		Game.Run ("move 10 0", "press Timeslow", "wait 0.1");
+		Assert.Equal (1, Time.timeScale);		// cheats off
+		G.opCheats = true;
+		Game.Run ("press Timeslow", "wait 0.1");
 		Assert.Equal (0.1f, Time.timeScale);
 		Game.Run ("press Timeslow", "wait 0.1");
 		Assert.Equal (1, Time.timeScale);
