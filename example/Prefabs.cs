@@ -90,7 +90,7 @@ public static partial class Program {
 	static void Box (GameObject g, float x, float y, float z){ g.AddComponent<BoxCollider> ().size = new Vector3 (x, y, z); }
 
 	static void WheelBody (GameObject g){
-		Body (g).AddComponent<SphereCollider> ().radius = 0.35f;
+		Body (g).AddComponent<SphereCollider> ().radius = 0.3f;	// on the ground at rest: its centre is 0.3 up
 		g.GetComponent<ConfigurableJoint> ().axis = Vector3.forward;	// the axle
 		g.AddComponent<AudioSource> ();
 		Wheel w = g.AddComponent<Wheel> ();

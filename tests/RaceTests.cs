@@ -268,6 +268,12 @@ public class RaceTests {
 		Assert.Equal (M.boneRoot, Global.rider.transform.parent);
 		Assert.True (Mathf.Abs (Cp (30).position.x + 1 - M.bodyWheelF.position.x) < 0.5f);
 		Assert.Equal (0.5f, M.nitroAmount);
+		Assert.Equal (0.8f, M.bodyRoot.position.y, 3);	// as high as at the start
+		// a jump whose lean tilts the bike lands on both wheels
+		Game.Run ("move 0 5", "axis Horizontal -0.01", "wait 2");
+		Assert.True (Mathf.Abs (Mathf.DeltaAngle (0, M.bodyRoot.transform.eulerAngles.z)) > 2);
+		Game.Run ("move 1 -5", "axis Horizontal 0", "wait 0.1");	// down as far as it went up
+		Assert.True (M.wheelB.inTouch && M.wheelF.inTouch);
 		RidesOn ();
 	}
 
@@ -281,7 +287,7 @@ public class RaceTests {
 	// turned over in the air, then down: on a wheel upside down, or on the rider's back; or the fork driven up hard
 	// (the ground's hit, > 10 m/s), which crashes a bike turned 41 to 90 degrees from the ground only
 	[Theory]
-	[InlineData (1.45f, false, true)]
+	[InlineData (1.47f, false, true)]
 	[InlineData (1, false, true)]
 	[InlineData (0, true, false)]
 	[InlineData (0.3f, true, true)]
