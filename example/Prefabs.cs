@@ -126,11 +126,19 @@ public static partial class Program {
 		At (g, "bodyRoot/RiderPlace", 0, 0.4f);
 		Box (At (g, "bodyRoot/UpperChassis", 0, 0.3f), 0.6f, 0.2f, 0.3f);
 		Box (At (g, "bodyRoot/WindShield", -0.5f, 0.35f), 0.1f, 0.3f, 0.3f);
-		Susp (At (g, "bodyRoot/bodySuspBack", 0.35f, -0.25f));
+		ConfigurableJoint arm = Susp (At (g, "bodyRoot/bodySuspBack", 0.35f, -0.25f)).GetComponent<ConfigurableJoint> ();
+		arm.axis = Vector3.forward;	// the swing arm turns about its pivot, 30 degrees each way
+		arm.angularXMotion = ConfigurableJointMotion.Limited;
+		arm.lowAngularXLimit.limit = -30;
+		arm.highAngularXLimit.limit = 30;
 		WheelBody (At (g, "bodyRoot/bodySuspBack/bodyWheelBack", 0.35f, -0.25f));
 		Suspension fork = Susp (At (g, "bodyRoot/bodySuspFront", -0.45f, -0.1f));
 		fork.isHinge = false;
 		fork.isSlider = true;
+		ConfigurableJoint slide = fork.GetComponent<ConfigurableJoint> ();
+		slide.axis = new Vector3 (0.25f, 0.4f, 0);	// up the fork, 0.3 m each way
+		slide.xMotion = ConfigurableJointMotion.Limited;
+		slide.linearLimit.limit = 0.3f;
 		WheelBody (At (g, "bodyRoot/bodySuspFront/bodyWheelFront", -0.25f, -0.4f));
 		Body (At (g, "bodyRoot/bodyRider", 0, 0.4f));
 		BikeRoot (g, mesh);

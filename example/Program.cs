@@ -100,7 +100,7 @@ public static partial class Program {
 		return s.ToString ();
 	}
 
-	// a named object: where it is, its turn and size, and what its renderer, light, sound and particles show
+	// a named object: where it is, its turn and size, and what its renderer, light, sounds and particles show
 	static string Describe (string name){
 		GameObject g = GameObject.Find (name);
 		if (!g)
@@ -118,6 +118,8 @@ public static partial class Program {
 			s += " light " + l.intensity.ToString ("0.00", CultureInfo.InvariantCulture);
 		if (t.audio && t.audio.clip)
 			s += " sound " + t.audio.clip.name;
+		if (t.audio && t.audio.oneShots.Count > 0)
+			s += " one-shots " + string.Join (" ", t.audio.oneShots.ConvertAll (c => c.name));
 		if (t.particleEmitter)
 			s += " particles " + t.particleEmitter.particleCount;
 		return s + "\n";
@@ -170,25 +172,32 @@ public static partial class Program {
 			return "no bike\n";
 		int n = Math.Max (1, (int)Math.Ceiling (d.magnitude));
 		for (int i = 1; i < n && Global.moto; i++){
-			Shift (d / n);
+			Shift (d / n, false);
 			Engine.Frame (1f / 60);
 		}
 		if (Global.moto)
-			Shift (d / n);
+			Shift (d / n, true);
 		return "";
 	}
 
 	// the bike shifts by d and stops, no lower than its rest height on the bike's (flat) ground, where a bike not far
-	// from upright settles on both wheels; its joints hold its other bodies in their places. The rider, thrown off,
-	// shifts and stops too, no lower than the ground
-	static void Shift (Vector3 d){
+	// from upright settles on both wheels (at the last step its suspension at rest too); its joints hold its other
+	// bodies in their places. The rider, thrown off, shifts and stops too, no lower than the ground
+	static void Shift (Vector3 d, bool last){
 		MotoControl moto = Global.moto;
 		Vector3 p = moto.bodyRoot.position + d;
 		Transform restRoot = Global.instance.curBike.transform.Find ("bodyRoot");
 		float restY = moto.transform.TransformPoint (restRoot.localPosition).y;
 		moto.bodyRoot.position = new Vector3 (p.x, Mathf.Max (p.y, restY), p.z);
-		if (p.y <= restY && Vector3.Dot (moto.bodyRoot.transform.up, Vector3.up) > 0.85f)
+		if (p.y <= restY && Vector3.Dot (moto.bodyRoot.transform.up, Vector3.up) > 0.85f){
 			moto.bodyRoot.rotation = moto.transform.rotation * restRoot.localRotation;
+			if (last)
+				foreach (string s in new[] { "bodySuspBack", "bodySuspFront" }){
+					Transform part = moto.bodyRoot.transform.Find (s);
+					part.localPosition = restRoot.Find (s).localPosition;
+					part.localRotation = restRoot.Find (s).localRotation;
+				}
+		}
 		moto.bodyRoot.velocity = moto.bodyRoot.angularVelocity = Vector3.zero;
 		if (Global.rider && !Global.rider.transform.parent)
 			foreach (Rigidbody b in Global.rider.GetComponentsInChildren<Rigidbody> ()){

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -84,7 +85,8 @@ public class ModeTests {
 	public void ReplayKeyRecordsEachWheelsGround (){
 		Boot (Played);
 		Start ("Dusty Cross");
-		Game.Run ("move 10 1", "axis Horizontal -1", "wait 0.2", "axis Horizontal 0", "move 0 -2", "wait 0.2");
+		Game.Run ("move 10 1", "axis Horizontal -1", "wait 0.2", "axis Horizontal 0");
+		Game.Run (string.Format (CultureInfo.InvariantCulture, "move 0 {0}", 0.29f - Moto.bodyWheelB.position.y), "wait 0.2");	// down on the back wheel
 		G.replayManager.SaveReplay ();
 		ReplayKey k = G.replayManager.replayToSave.keys[G.replayManager.replayToSave.keys.Length - 1];
 		Assert.True (k.wheelBGround);

@@ -284,24 +284,24 @@ public class RaceTests {
 		Assert.InRange (Mathf.DeltaAngle (0, M.bodyRoot.transform.eulerAngles.z), -3, 3);
 	}
 
-	// turned over in the air, then down: on a wheel upside down, or on the rider's back; or the fork driven up hard
-	// (the ground's hit, > 10 m/s), which crashes a bike turned 41 to 90 degrees from the ground only
+	// turned over in the air, then down: on a wheel upside down, or on the rider's back; or set down nose first, the
+	// ground driving the fork up hard (> 10 m/s), which crashes a bike turned 41 to 90 degrees from the ground only
 	[Theory]
 	[InlineData (1.47f, false, true)]
 	[InlineData (1, false, true)]
-	[InlineData (0, true, false)]
-	[InlineData (0.3f, true, true)]
-	[InlineData (0.6f, true, false)]
-	public void ATurnedBikeCrashesLandingOverOrOnAHardForkHit (float lean, bool forkHit, bool crash){
+	[InlineData (0.36f, true, true)]		// 49 degrees
+	[InlineData (0.32f, true, false)]		// 38 degrees
+	public void ATurnedBikeCrashesLandingOverOrOnAHardForkHit (float lean, bool noseFirst, bool crash){
 		Race ();
-		Turn (lean);
-		Assert.False (M.crashed);
-		if (forkHit){
-			M.bodySuspF.transform.localPosition += new Vector3 (0, 0.3f, 0);
-			Game.Run ("wait 0.05");
+		if (noseFirst){
+			Game.Run ("move 0 4", "axis Horizontal 0.3", string.Format (CultureInfo.InvariantCulture, "wait {0}", lean), "axis Horizontal 0", "move 0 -6", "wait 0.05");
+			Assert.Contains (Global.instance.suspHighSound, M.bodySuspF.audio.oneShots);
 		}
-		else
+		else {
+			Turn (lean);
+			Assert.False (M.crashed);
 			Game.Run ("move 0 -5", "wait 0.1");
+		}
 		Assert.Equal (crash, M.crashed);
 	}
 
@@ -324,6 +324,30 @@ public class RaceTests {
 		Assert.True (M.controlling);
 		Assert.True (Mathf.Abs (x - M.bodyWheelF.position.x) < 0.5f);
 		RidesOn ();
+	}
+
+	// the suspension: set down nose first the ground drives the fork up (its crash sound), rear first it turns the swing
+	// arm; a second later both are back in their places and the bike rests at its rest height on both wheels
+	[Fact]
+	public void SetDownsWorkTheForkAndTheSwingArm (){
+		Race ();
+		Game.Run ("move 0 4", "axis Horizontal 0.3", "wait 0.4", "axis Horizontal 0", "move 0 -6", "wait 0.05");
+		Assert.Contains (Global.instance.forkCrashSound, M.bodySuspF.audio.oneShots);
+		Game.Run ("wait 1.2");
+		AtRest ();
+		Game.Run ("press Restart", "wait 1.5", "move 5 0", "wait 0.2");
+		Game.Run ("move 0 4", "axis Horizontal -1", "wait 0.18", "axis Horizontal 0", "move 0 -6", "wait 0.1");
+		Assert.Contains (M.bodySuspB.audio.lastOneShot, new[] { Global.instance.suspLowSound, Global.instance.suspHighSound });
+		Assert.False (M.crashed);
+		Game.Run ("wait 1");
+		AtRest ();
+	}
+
+	static void AtRest (){
+		Assert.True (Vector3.Distance (M.bodySuspF.transform.localPosition, new Vector3 (-0.45f, -0.1f, 0)) < 0.005f);
+		Assert.InRange (Mathf.DeltaAngle (0, M.bodySuspB.transform.localEulerAngles.z), -0.5f, 0.5f);
+		Assert.InRange (M.bodyRoot.position.y, 0.795f, 0.805f);
+		Assert.True (M.wheelB.inTouch && M.wheelF.inTouch && !M.crashed);
 	}
 
 	// ---- 13. checkpoints, laps and finish

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's audio: a source "plays" its clip for the clip's length over its pitch; nothing is heard.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine {
 	public enum AudioRolloffMode { Logarithmic }
@@ -37,9 +38,13 @@ namespace UnityEngine {
 
 		public void Stop (){ playing = false; }
 
-		// played over the clip, leaving clip and isPlaying alone; the host sees the last one
+		// played over the clip, leaving clip and isPlaying alone; the host sees the last one, and all of them
 		public AudioClip lastOneShot;
+		public List<AudioClip> oneShots = new List<AudioClip> ();
 
-		public void PlayOneShot (AudioClip clip, float volumeScale = 1){ lastOneShot = clip; }
+		public void PlayOneShot (AudioClip clip, float volumeScale = 1){
+			lastOneShot = clip;
+			oneShots.Add (clip);
+		}
 	}
 }

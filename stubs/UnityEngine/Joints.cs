@@ -1,9 +1,12 @@
-// Stand-in for UnityEngine's joints: Physics.Simulate holds a body at its place on its connectedBody and runs the
-// Velocity drive of angularXDrive; the other settings are kept only.
+// Stand-in for UnityEngine's joints: Physics.Simulate holds a body at its place on its connectedBody, runs the
+// Velocity drive of angularXDrive, and lets a ConfigurableJoint whose x or angular x motion isn't Locked give within
+// its limit, sprung back by xDrive or angularXDrive; the other settings are kept only.
 namespace UnityEngine {
 	public enum JointDriveMode { None, Velocity }
 	public enum ConfigurableJointMotion { Locked, Limited }
 	public enum JointProjectionMode { PositionAndRotation }
+
+	public struct SoftJointLimit { public float limit; }
 
 	public struct JointDrive {
 		public JointDriveMode mode;
@@ -17,6 +20,7 @@ namespace UnityEngine {
 		public float breakForce = float.PositiveInfinity;
 		internal bool placed;
 		internal Vector3 place;	// the body's position on connectedBody, taken at the first step
+		internal Quaternion rest;	// and its turn
 	}
 
 	public class HingeJoint : Joint {}
@@ -25,6 +29,9 @@ namespace UnityEngine {
 		public ConfigurableJointMotion xMotion, yMotion, zMotion, angularXMotion;
 		public JointDrive xDrive, yDrive, zDrive, angularXDrive, slerpDrive;
 		public JointProjectionMode projectionMode;
+		public SoftJointLimit linearLimit, lowAngularXLimit, highAngularXLimit;	// metres; degrees
+		internal float give, speed;	// how far it gave (metres, radians; read from the poses each step), how fast
+		internal bool pressed;	// the ground touched the body under it at the last step
 		public Vector3 targetPosition, targetAngularVelocity;
 	}
 }

@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine's physics: bodies move by their velocities, joints hold bodies together and run their
-// Velocity drives, the ground holds what stands on it, overlapping colliders send contacts and triggers, rays hit boxes and spheres.
+// Stand-in for UnityEngine's physics: bodies move by their velocities, joints hold bodies together, run their
+// Velocity drives and give where the ground presses (suspension), the ground holds what stands on it, overlapping
+// colliders send contacts and triggers, rays hit boxes and spheres.
 using System;
 using System.Collections.Generic;
 
@@ -44,6 +45,7 @@ namespace UnityEngine {
 				bodies.Add ((Rigidbody)o);
 			// each body moves from its own pose before the step; parents are set first, so a child keeps its own motion
 			bodies.Sort ((a, b) => Depth (a.transform) - Depth (b.transform));
+			Standing ();
 			Vector3[] pos = new Vector3 [bodies.Count];
 			Quaternion[] rot = new Quaternion [bodies.Count], before = new Quaternion [bodies.Count];
 			for (int i = 0; i < bodies.Count; i++){
@@ -51,8 +53,10 @@ namespace UnityEngine {
 				Joint j = Held (b);
 				if (j != null && !j.placed){
 					j.place = j.connectedBody.transform.InverseTransformPoint (b.position);
+					j.rest = Quaternion.Inverse (j.connectedBody.rotation) * b.rotation;
 					j.placed = true;
 				}
+				Measure (b);
 				if (!b.isKinematic){
 					b.velocity += b.dv;
 					b.angularVelocity += b.dw;
@@ -71,21 +75,28 @@ namespace UnityEngine {
 					bodies [i].position = pos [i];
 					bodies [i].rotation = rot [i];
 				}
-			// then each body held by a joint, at its place on the body it is joined to, which carries its turn
-			for (int i = 0; i < bodies.Count; i++){
-				Rigidbody b = bodies [i];
-				Joint j = Held (b);
-				if (b.isKinematic || j == null) continue;
-				Rigidbody c = j.connectedBody;
-				int k = bodies.IndexOf (c);
-				b.rotation = c.rotation * Quaternion.Inverse (k < 0 ? c.rotation : before [k]) * rot [i];
-				b.position = c.transform.TransformPoint (j.place);
-				b.velocity = c.GetPointVelocity (b.position);
+			foreach (Rigidbody b in bodies)
+				Spring (b, dt);
+			// then each body held by a joint, at its place on the body it is joined to, which carries its turn; once more
+			// or twice when the ground moved a free body past a joint's limit
+			bool again = true;
+			for (int pass = 0; again && pass < 3; pass++){
+				again = false;
+				for (int i = 0; i < bodies.Count; i++){
+					Rigidbody b = bodies [i];
+					Joint j = Held (b);
+					if (b.isKinematic || j == null) continue;
+					Rigidbody c = j.connectedBody;
+					int k = bodies.IndexOf (c);
+					b.rotation = c.rotation * Quaternion.Inverse (k < 0 ? c.rotation : before [k]) * rot [i];
+					b.position = c.transform.TransformPoint (j.place);
+					again |= Give (b, bodies);
+					b.velocity = c.GetPointVelocity (b.position);
+				}
 			}
 
 			List<Collider> cols = Live ();
 			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)> ();
-			ground.Clear ();
 			for (int i = 0; i < cols.Count; i++)
 				for (int j = i + 1; j < cols.Count; j++){
 					Collider a = cols [i], b = cols [j];
@@ -100,8 +111,6 @@ namespace UnityEngine {
 						Send (a, "OnTriggerEnter", b);
 						Send (b, "OnTriggerEnter", a);
 					} else {
-						if (!Moving (rb)) Stand (ra, n);
-						if (!Moving (ra)) Stand (rb, -n);
 						string m = was ? "OnCollisionStay" : "OnCollisionEnter";
 						Send (a, m, Hit (b, p, n));
 						Send (b, m, Hit (a, p, -n));
@@ -125,6 +134,112 @@ namespace UnityEngine {
 			return r;
 		}
 
+		// a joint that gives: its body slides along the axis if its xMotion isn't Locked, else turns about it (at the body's
+		// position) if its angularXMotion isn't Locked
+		static ConfigurableJoint Gives (Rigidbody b){
+			ConfigurableJoint j = Held (b) as ConfigurableJoint;
+			return j != null && !b.isKinematic && (Slides (j) || j.angularXMotion != ConfigurableJointMotion.Locked) ? j : null;
+		}
+
+		static bool Slides (ConfigurableJoint j){ return j.xMotion != ConfigurableJointMotion.Locked; }
+
+		static float Limit (ConfigurableJoint j, float give){
+			if (Slides (j)) return Mathf.Clamp (give, -j.linearLimit.limit, j.linearLimit.limit);
+			return Mathf.Clamp (give, j.lowAngularXLimit.limit * Mathf.Deg2Rad, j.highAngularXLimit.limit * Mathf.Deg2Rad);
+		}
+
+		// how far a joint has given: its body's pose against its place and turn on the body it is joined to
+		static void Measure (Rigidbody b){
+			ConfigurableJoint j = Gives (b);
+			if (j == null) return;
+			Transform c = j.connectedBody.transform;
+			Quaternion q = Quaternion.Inverse (c.rotation * j.rest) * b.rotation;
+			if (Slides (j)) j.give = Vector3.Dot (c.InverseTransformPoint (b.position) - j.place, j.rest * j.axis.normalized);
+			else j.give = 2 * (float)Math.Atan2 (Vector3.Dot (new Vector3 (q.x, q.y, q.z), j.axis.normalized) * Math.Sign (q.w), Math.Abs (q.w));
+		}
+
+		// the drive's spring and damper pull a joint that gave back; while the ground presses on the body under it, that
+		// body stays and the free body its joints lead to moves instead
+		static void Spring (Rigidbody b, float dt){
+			ConfigurableJoint j = Gives (b);
+			if (j == null) return;
+			JointDrive d = Slides (j) ? j.xDrive : j.angularXDrive;
+			j.speed -= (d.positionSpring * j.give + d.positionDamper * j.speed) / b.mass * dt;
+			float step = Limit (j, j.give + j.speed * dt) - j.give;
+			j.give += step;
+			if (j.pressed) Move (b, j, -step);
+		}
+
+		// the free body a joint leads to, moved by a give of the joint's (about it, or along it)
+		static void Move (Rigidbody b, ConfigurableJoint j, float give){
+			Rigidbody top = Top (b);
+			if (top.isKinematic) return;
+			Vector3 a = b.transform.TransformDirection (j.axis).normalized;
+			Quaternion r = Quaternion.AngleAxis (Slides (j) ? 0 : give * Mathf.Rad2Deg, a);
+			top.position = b.position + r * (top.position - b.position) + (Slides (j) ? a * give : Vector3.zero);
+			top.rotation = r * top.rotation;
+		}
+
+		// a body on its joint takes the joint's give. Where the ground presses into a body under it, the joint gives at
+		// once; past its limit the free body it leads to moves by the rest (then true: all are placed again)
+		static bool Give (Rigidbody b, List<Rigidbody> bodies){
+			ConfigurableJoint j = Gives (b);
+			if (j == null) return false;
+			Pose (b, j);
+			j.pressed = false;
+			foreach (Rigidbody h in bodies){
+				Joint hj = Held (h);
+				Vector3 n;
+				if (hj == null || hj.connectedBody != b) continue;
+				h.position = b.transform.TransformPoint (hj.place);
+				float depth = Press (h, out n);
+				j.pressed |= depth > -Skin;
+				if (depth < 1e-4f) continue;	// rounding
+				float want = j.give + Need (j, b.transform.TransformDirection (j.axis).normalized, h.position - b.position, n, depth);
+				j.give = Limit (j, want);
+				j.speed = 0;
+				Pose (b, j);
+				if (Math.Abs (want - j.give) < 1e-4f) continue;
+				Move (b, j, want - j.give);
+				return true;
+			}
+			return false;
+		}
+
+		// on the body it is joined to, turned or slid by its give
+		static void Pose (Rigidbody b, ConfigurableJoint j){
+			Transform c = j.connectedBody.transform;
+			b.rotation = c.rotation * j.rest * Quaternion.AngleAxis (Slides (j) ? 0 : j.give * Mathf.Rad2Deg, j.axis);
+			b.position = c.TransformPoint (j.place) + (Slides (j) ? b.transform.TransformDirection (j.axis).normalized * j.give : Vector3.zero);
+		}
+
+		// how far a joint must give to lift the body under it (at r from the joint's body) by depth along n: along the axis,
+		// or about it, as far as that lifts it
+		static float Need (ConfigurableJoint j, Vector3 a, Vector3 r, Vector3 n, float depth){
+			if (Slides (j)) return Math.Abs (Vector3.Dot (a, n)) < 1e-3f ? 0 : depth / Vector3.Dot (a, n);
+			float low = Vector3.Dot (n, r), side = Vector3.Dot (n, Vector3.Cross (a, r)), most = (float)Math.Atan2 (side, low);
+			return most - Math.Sign (most) * (float)Math.Acos (Math.Min (1, (low + depth) / Math.Sqrt (low * low + side * side)));
+		}
+
+		// how deep the ground (static boxes) presses into a body's sphere, from n; -1 when none is near
+		static float Press (Rigidbody h, out Vector3 n){
+			float most = -1;
+			n = Vector3.up;
+			SphereCollider s = h.GetComponent<SphereCollider> ();
+			if (s == null || !s.enabled) return most;
+			Shape sh = s.Shape ();
+			foreach (Collider g in Live ()){
+				Vector3 gn, p;
+				if (g.body != null || g.isTrigger || g.Shape ().radius > 0 || !SphereBox (sh.center, sh.radius, g.Shape (), out gn, out p)) continue;
+				float d = sh.radius - Vector3.Dot (sh.center - p, gn);
+				if (d > most){
+					most = d;
+					n = gn;
+				}
+			}
+			return most;
+		}
+
 		// a Velocity drive turns its body about the joint's axis towards the target, by at most maximumForce / mass a step
 		static void Drive (Rigidbody b){
 			ConfigurableJoint j = b.GetComponent<ConfigurableJoint> ();
@@ -134,8 +249,8 @@ namespace UnityEngine {
 			b.angularVelocity += a * (Mathf.MoveTowards (w, j.targetAngularVelocity.x, j.angularXDrive.maximumForce / b.mass) - w);
 		}
 
-		// a free body whose colliders (its joined bodies' too) touched static ones (the ground) at the last step: it moves
-		// no further into them, and standing on two or more it doesn't turn
+		// a free body whose colliders (its joined bodies' too) touch static ones (the ground): it moves no further into
+		// them, and standing on two or more it doesn't turn
 		static void Ground (Rigidbody b){
 			List<Vector3> normals;
 			if (!ground.TryGetValue (b, out normals)) return;
@@ -144,10 +259,18 @@ namespace UnityEngine {
 			if (normals.Count > 1) b.angularVelocity = Vector3.zero;
 		}
 
-		static void Stand (Rigidbody r, Vector3 n){
-			r = Top (r);
-			if (!ground.ContainsKey (r)) ground [r] = new List<Vector3> ();
-			ground [r].Add (n);
+		// the ground under each free body before it moves: the normals of the static colliders its (joined) colliders touch
+		static void Standing (){
+			ground.Clear ();
+			List<Collider> cols = Live ();
+			foreach (Collider a in cols)
+				foreach (Collider g in cols){
+					Vector3 n, p;
+					if (!Moving (a.body) || Moving (g.body) || a.isTrigger || g.isTrigger || Group (a.body) == Group (g.body) || !Overlap (a, g, out n, out p)) continue;
+					Rigidbody r = Top (a.body);
+					if (!ground.ContainsKey (r)) ground [r] = new List<Vector3> ();
+					ground [r].Add (n);
+				}
 		}
 
 		static int Depth (Transform t){ int d = 0; for (; t.parent != null; t = t.parent) d++; return d; }
@@ -217,11 +340,11 @@ namespace UnityEngine {
 			Vector3 d = c - p;
 			n = Vector3.zero;
 			if (d.magnitude >= r + Skin) return false;
-			if (d.magnitude > 1e-6f){
+			if (d.magnitude > 1e-3f){
 				n = d.normalized;
 				return true;
 			}
-			float least = float.MaxValue;	// centre inside: out through the nearest face
+			float least = float.MaxValue;	// centre inside (or within a millimetre, as far boxes round): out through the nearest face
 			for (int k = 0; k < 3; k++){
 				float s = Vector3.Dot (c - box.center, box.axes [k]);
 				if (box.half [k] - Math.Abs (s) < least){
@@ -229,6 +352,7 @@ namespace UnityEngine {
 					n = s < 0 ? -box.axes [k] : box.axes [k];
 				}
 			}
+			p = c + n * least;
 			return true;
 		}
 
