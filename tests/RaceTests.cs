@@ -343,6 +343,7 @@ public class RaceTests {
 		AtRest ();
 	}
 
+	// the fork and the swing arm in their places, the bike at its rest height on both wheels
 	static void AtRest (){
 		Assert.True (Vector3.Distance (M.bodySuspF.transform.localPosition, new Vector3 (-0.45f, -0.1f, 0)) < 0.005f);
 		Assert.InRange (Mathf.DeltaAngle (0, M.bodySuspB.transform.localEulerAngles.z), -0.5f, 0.5f);
