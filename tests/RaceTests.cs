@@ -274,6 +274,22 @@ public class RaceTests {
 		Assert.True (Mathf.Abs (Mathf.DeltaAngle (0, M.bodyRoot.transform.eulerAngles.z)) > 2);
 		Game.Run ("move 1 -5", "axis Horizontal 0", "wait 0.1");	// down as far as it went up
 		Assert.True (M.wheelB.inTouch && M.wheelF.inTouch);
+		// twice more down in the Can Can from 3 m, 0.55 s in: the bike lies with its fork pressed in, and is back at the
+		// checkpoint at rest, where it stays
+		for (int i = 0; i < 2; i++){
+			Game.Run ("move 0 3", "press Trick1", "wait 0.55", "move 1 -3", "wait 0.9");
+			Assert.True (M.crashed);
+			Assert.True (M.bodySuspF.transform.localPosition.y > -0.09f);
+			Game.Run ("wait 0.3");
+			Assert.True (M.controlling);
+			Assert.Equal (0.8f, M.bodyRoot.position.y, 3);
+			AtRest ();
+			Game.Run ("wait 1");
+			AtRest ();
+		}
+		// and a combo lands
+		Game.Run ("axis Horizontal -0.0099", "axis Vertical -0.01", "move 5 3", "press Trick1", "wait 1", "press Trick2");
+		Assert.Contains ("Nac Nac | Perfect landing! | 2X PRO Combo!", Game.Run ("wait 0.77", "move 3 -5", "wait 0.05", "axis Horizontal 0", "axis Vertical 0", "show"));
 		RidesOn ();
 	}
 

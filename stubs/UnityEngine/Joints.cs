@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's joints: Physics.Simulate holds a body at its place on its connectedBody, runs the
 // Velocity drive of angularXDrive, and lets a ConfigurableJoint whose x or angular x motion isn't Locked give within
-// its limit, sprung back by xDrive or angularXDrive; the other settings are kept only.
+// its limit, sprung back by xDrive or angularXDrive (at rest at once when its connectedBody is made kinematic); the
+// other settings are kept only.
 namespace UnityEngine {
 	public enum JointDriveMode { None, Velocity }
 	public enum ConfigurableJointMotion { Locked, Limited }

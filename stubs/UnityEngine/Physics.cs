@@ -148,6 +148,17 @@ namespace UnityEngine {
 			return Mathf.Clamp (give, j.lowAngularXLimit.limit * Mathf.Deg2Rad, j.highAngularXLimit.limit * Mathf.Deg2Rad);
 		}
 
+		// a body made kinematic is posed by the game, not the physics: the joints on it that give go back to rest at once, with
+		// the bodies under them (no gravity here to settle them when the game sets it down)
+		internal static void Rest (Rigidbody r){
+			foreach (Object o in Object.FindObjectsOfType (typeof (Rigidbody))){
+				ConfigurableJoint j = Gives ((Rigidbody)o);
+				if (j == null || j.connectedBody != r || !j.placed) continue;
+				j.give = j.speed = 0;
+				Pose ((Rigidbody)o, j);
+			}
+		}
+
 		// how far a joint has given: its body's pose against its place and turn on the body it is joined to
 		static void Measure (Rigidbody b){
 			ConfigurableJoint j = Gives (b);

@@ -1,11 +1,13 @@
-// Stand-in for UnityEngine's Rigidbody: Physics.Simulate moves it by its velocities; forces and torques change them at the next step.
+// Stand-in for UnityEngine's Rigidbody: Physics.Simulate moves it by its velocities; forces and torques change them at the next step;
+// made kinematic, it is posed by the game, its suspension at rest on it.
 namespace UnityEngine {
 	public class Rigidbody : Component {
 		public Vector3 velocity, angularVelocity;	// angular in radians per second
 		public float mass = 1;
 		public float drag;	// kept only
 		public Vector3 centerOfMass;	// local
-		public bool isKinematic;
+		public bool isKinematic { get { return kinematic; } set { if (value && !kinematic) Physics.Rest (this); kinematic = value; } }
+		bool kinematic;
 		public RigidbodyInterpolation interpolation;
 		public CollisionDetectionMode collisionDetectionMode;
 		internal Vector3 dv, dw;	// waiting for the next step
