@@ -180,16 +180,17 @@ public static partial class Program {
 		return "";
 	}
 
-	// the bike shifts by d and stops, no lower than its rest height on the bike's (flat) ground, where a bike not far
-	// from upright settles on both wheels (at the last step its suspension at rest too); its joints hold its other
-	// bodies in their places. The rider, thrown off, shifts and stops too, no lower than the ground
+	// the bike shifts by d and stops, no lower than its rest height on the bike's (flat) ground, where (or within 1 cm
+	// above it, as shapes touch) a bike not far from upright settles on both wheels (at the last step its suspension
+	// at rest too); its joints hold its other bodies in their places. The rider, thrown off, shifts and stops too, no
+	// lower than the ground
 	static void Shift (Vector3 d, bool last){
 		MotoControl moto = Global.moto;
 		Vector3 p = moto.bodyRoot.position + d;
 		Transform restRoot = Global.instance.curBike.transform.Find ("bodyRoot");
 		float restY = moto.transform.TransformPoint (restRoot.localPosition).y;
 		moto.bodyRoot.position = new Vector3 (p.x, Mathf.Max (p.y, restY), p.z);
-		if (p.y <= restY && Vector3.Dot (moto.bodyRoot.transform.up, Vector3.up) > 0.85f){
+		if (p.y <= restY + 0.01f && Vector3.Dot (moto.bodyRoot.transform.up, Vector3.up) > 0.85f){
 			moto.bodyRoot.rotation = moto.transform.rotation * restRoot.localRotation;
 			if (last)
 				foreach (string s in new[] { "bodySuspBack", "bodySuspFront" }){
