@@ -266,6 +266,16 @@ public class ComponentTests {
 		Assert.True (rider.root.localPosition.x > 0.05f);
 		AtPlaces (rider, moto);
 		Game.Run ("axis Horizontal 0");
+		// a foot place under the hip, nearer it than the shin is longer than the thigh: the leg folds, its knee up;
+		// then it reaches the place again
+		Transform foot = moto.transform.Find ("root/footR_place");
+		Vector3 place = foot.position;
+		foot.position = rider.legR1.position - new Vector3 (0, 0.05f, 0);
+		Held (1);
+		Assert.True (rider.legR2.position.y > rider.legR1.position.y + 0.3f);
+		foot.position = place;
+		Held (2);
+		AtPlaces (rider, moto);
 
 		// gas spins the back wheel on the spot: it skids and sounds it
 		Rest ();

@@ -2287,7 +2287,7 @@ public class MotoControl : MonoBehaviour {
         for (int i = 0; i < rigids.Length; i++)
         {
             locPos[i] = bodyRoot.transform.InverseTransformPoint(rigids[i].position);
-            locRot[i] = rigids[i].rotation * Quaternion.Inverse(bodyRoot.transform.rotation);
+            locRot[i] = Quaternion.Inverse(bodyRoot.transform.rotation) * rigids[i].rotation;
         }
     }
 
@@ -2297,7 +2297,7 @@ public class MotoControl : MonoBehaviour {
             if (rigids[i] != bodyRoot)
             {
                 rigids[i].position = bodyRoot.transform.TransformPoint(locPos[i]);
-                rigids[i].rotation = locRot[i] * bodyRoot.transform.rotation;
+                rigids[i].rotation = bodyRoot.transform.rotation * locRot[i];
             }
     }
 

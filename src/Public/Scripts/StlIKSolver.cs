@@ -38,7 +38,7 @@ public class StlIKSolver : MonoBehaviour {
             var q1 = Quaternion.FromToRotation(bone1OriginalDir, targetDir.normalized);
             bone1.rotation = q1 * bone1.rotation;
         } else {                                                                        // set proper direction for bone1
-            float projectionDist = cos * bone1Length;                                   // projection on target dir
+            float projectionDist = Mathf.Max(cos, -1) * bone1Length;                    // projection on target dir, behind the root if the target is too close - fold the chain
             float height = Mathf.Sqrt(bone1Length * bone1Length - projectionDist * projectionDist);
  
             var projection = bone1.position + targetDir * projectionDist;               // projection point on target dir

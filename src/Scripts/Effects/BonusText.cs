@@ -60,7 +60,7 @@ public class BonusText : MonoBehaviour {
     }
 
     public void Appear (string _text, BonusTextKinds _kind = BonusTextKinds.btBonus, BonusTextColors _color = BonusTextColors.btcDefault) {
-        Global.Log ("Appearing bonus text " + name + " text : " + text);
+        Global.Log ("Appearing bonus text " + name + " text : " + _text);
         gameObject.SetActiveRecursively (true);
         kind = _kind;
         color = _color;
