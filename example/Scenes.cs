@@ -405,6 +405,7 @@ public static partial class Program {
 			p = Panel (out m.twTutorial);
 			Labels (p, "lbTutGoal lbTutHelp");
 			Label (Panel (out m.twTutPanel), "", "Press fire to go on");
+			// no target here: the Tutorial points it at the menu control when it starts
 			Button (null, "butSkip", "Skip", null, "butTrackExit");
 			Go ("StartCamPos", null, -6, 4, -14).transform.eulerAngles = new Vector3 (15, 20, 0);
 			Go ("StartCamPos2", null, 0, 2, -8).transform.eulerAngles = new Vector3 (10, 0, 0);
