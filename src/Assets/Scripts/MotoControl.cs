@@ -927,18 +927,18 @@ public class MotoControl : MonoBehaviour {
         wheelRpm = -(bodyWheelB.angularVelocity.z * Mathf.Rad2Deg) / targetSpeed;
 
         //рейкаст - определение высоты до ландшафта и трассы ниже
-        RaycastHit hitS;
+        RaycastHit hit;
         int layerMask = 1 << 11; //only hit trace variable
         //после краша высота определяется по райдеру
         Vector3 rayPos = bodyRoot.position;
         if (crashed) rayPos = rider.body.position;
-        if (Physics.Raycast(rayPos, -Vector3.up, out hitS, 100, layerMask))
+        if (Physics.Raycast(rayPos, -Vector3.up, out hit, 100, layerMask))
         {
-            curGroundPoint = hitS.point;
-            curGroundNormal = hitS.normal;
+            curGroundPoint = hit.point;
+            curGroundNormal = hit.normal;
             curGroundNormal.z = 0f; //только вертикальная плоскость движения
             curGroundNormal.Normalize();
-            curHeight = hitS.distance;
+            curHeight = hit.distance;
         }
         else
         {
@@ -965,9 +965,9 @@ public class MotoControl : MonoBehaviour {
                 }
 
                 //orientation to floor
-                if (Physics.Raycast(pos, rayDir, out hitS, 2, layerMask))
+                if (Physics.Raycast(pos, rayDir, out hit, 2, layerMask))
                 {
-                    Vector3 dirToFloor = hitS.normal;
+                    Vector3 dirToFloor = hit.normal;
                     dirToFloor.z = 0f;
                     dirToFloor.Normalize();
                     dotToFloor = Vector3.Dot(bodyTransform.up, dirToFloor);
@@ -1013,8 +1013,7 @@ public class MotoControl : MonoBehaviour {
         if (fpsTimeleft <= 0.0)
         {
             float fps = fpsAccum / fpsFrames;
-            string format = System.String.Format("{0:F2} FPS", fps);
-            fpsLabel.SetText(format);
+            fpsLabel.SetText(System.String.Format("{0:F2} FPS", fps));
             fpsTimeleft += fpsUpdateInterval;
             fpsAccum = 0f;
             fpsFrames = 0;
@@ -1339,8 +1338,7 @@ public class MotoControl : MonoBehaviour {
         if (!canInterpolate)
             return;
 
-        float v = (Time.time - Time.fixedTime);
-        float f = v / Time.fixedDeltaTime;
+        float f = (Time.time - Time.fixedTime) / Time.fixedDeltaTime;
 
         boneRoot.position = Vector3.Lerp(boneRootCurPos, boneRootNextPos, f);
         boneRoot.rotation = Quaternion.Lerp(boneRootCurRot, boneRootNextRot, f);
@@ -1640,31 +1638,31 @@ public class MotoControl : MonoBehaviour {
         }
 
         //определение того, что должно звучать сейчас
-        engineStates trackState = engineStates.esIdle;
+        engineStates targetState = engineStates.esIdle;
         if (isAcc)
         {
-            trackState = engineStates.esWork;
+            targetState = engineStates.esWork;
 
             float dRpm = Mathf.Clamp01(rpm - wheelRpm);
-            if (rpm > 0.9f && flyingTime > 0.33f) trackState = engineStates.esCut;
-            if (dRpm > 0.75f) trackState = engineStates.esCut;
+            if (rpm > 0.9f && flyingTime > 0.33f) targetState = engineStates.esCut;
+            if (dRpm > 0.75f) targetState = engineStates.esCut;
         }
         else
         {
-            trackState = engineStates.esIdle;
+            targetState = engineStates.esIdle;
         }
 
         //обновление автомата по времени и по статусу
         engineStates oldState = engineState;
-        if (trackState != engineState)
+        if (targetState != engineState)
         {
             //газ
             if (engineState == engineStates.esGas)
             {
                 if (esCurSoundTime <= 0)
                 {
-                    if (trackState == engineStates.esIdle) engineState = engineStates.esRelease;
-                    else engineState = trackState;
+                    if (targetState == engineStates.esIdle) engineState = engineStates.esRelease;
+                    else engineState = targetState;
                 }
             }
             //авторез
@@ -1672,48 +1670,48 @@ public class MotoControl : MonoBehaviour {
             {
                 if (esCurSoundTime <= 0)
                 {
-                    if (trackState == engineStates.esIdle) engineState = engineStates.esAfterCut;
-                    else engineState = trackState;
+                    if (targetState == engineStates.esIdle) engineState = engineStates.esAfterCut;
+                    else engineState = targetState;
                 }
-                else if (trackState == engineStates.esWork)
+                else if (targetState == engineStates.esWork)
                     engineState = engineStates.esWork;
             }
             //после автореза
             else if (engineState == engineStates.esAfterCut)
             {
                 if (esCurSoundTime <= 0)
-                    engineState = trackState;
+                    engineState = targetState;
             }
-            else if (engineState == engineStates.esRelease && trackState == engineStates.esWork)
+            else if (engineState == engineStates.esRelease && targetState == engineStates.esWork)
             {
                 engineState = engineStates.esGas;
             }
-            else if (engineState == engineStates.esRelease && trackState == engineStates.esCut)
+            else if (engineState == engineStates.esRelease && targetState == engineStates.esCut)
             {
                 engineState = engineStates.esPreCut;
             }
             else if (engineState == engineStates.esRelease)
             {
                 if (esCurSoundTime <= 0)
-                    engineState = trackState;
+                    engineState = targetState;
             }
             else if (engineState == engineStates.esCut)
             {
                 engineState = engineStates.esAfterCut;
             }
-            else if (trackState == engineStates.esCut)
+            else if (targetState == engineStates.esCut)
             {
                 engineState = engineStates.esPreCut;
             }
-            else if (trackState == engineStates.esWork)
+            else if (targetState == engineStates.esWork)
             {
                 engineState = engineStates.esGas;
             }
-            else if (trackState == engineStates.esIdle && engineState == engineStates.esPreCut)
+            else if (targetState == engineStates.esIdle && engineState == engineStates.esPreCut)
             {
                 engineState = engineStates.esAfterCut;
             }
-            else if (trackState == engineStates.esIdle)
+            else if (targetState == engineStates.esIdle)
             {
                 engineState = engineStates.esRelease;
             }
@@ -2077,7 +2075,7 @@ public class MotoControl : MonoBehaviour {
         float lapDelta = trackTimer - lapTimer;
 
         AddBonus("Lap time : " + Global.TimeToString(lapDelta), 0, false);
-        Global.instance.DoneAch(AchKinds.akLapTime,(int) -Mathf.FloorToInt(lapDelta), "");
+        Global.instance.DoneAch(AchKinds.akLapTime,-Mathf.FloorToInt(lapDelta), "");
         if (leadLap)
             Global.instance.DoneAch(AchKinds.akLeadLap, 0, "");
         lapTimer = trackTimer;
@@ -2092,13 +2090,11 @@ public class MotoControl : MonoBehaviour {
         float posX = 0;
         if (!crashed)
         {
-            Vector3 p = bodyRoot.position;
-            posX = p.x;
+            posX = bodyRoot.position.x;
         }
         else
         {
-            Vector3 p = rider.chest.position;
-            posX = p.x;
+            posX = rider.chest.position.x;
         }
 
         //лап трэкинг
@@ -2199,7 +2195,7 @@ public class MotoControl : MonoBehaviour {
         finished = true;
 
         if (place == 1 && crashCount == 0) Global.instance.DoneAch(AchKinds.akNoCrashWin, 0, "");
-        Global.instance.DoneAch(AchKinds.akTrackTime, (int) - Mathf.FloorToInt(trackTimer), "");
+        Global.instance.DoneAch(AchKinds.akTrackTime, -Mathf.FloorToInt(trackTimer), "");
 
         gas = 0;
         brake = 1;
@@ -2221,26 +2217,26 @@ public class MotoControl : MonoBehaviour {
     }
 
     //добавить очки
-    public void AddBonus(string text, int score, bool nitro = false)     //добавить бонус в очки
+    public void AddBonus(string bonusText, int points, bool giveNitro = false)     //добавить бонус в очки
     {
         BonusText bonus = Global.instance.FreeBonusText();
-        bonus.Appear(text);     //вывод нового бонуса
-        AddScore(score, nitro);     //добавить очков
+        bonus.Appear(bonusText);     //вывод нового бонуса
+        AddScore(points, giveNitro);     //добавить очков
     }
 
     //обновить очки (для обработки долгих бонусов)
-    void UpdateBonus(string kind, string text)
+    void UpdateBonus(string kind, string bonusText)
     {
         foreach (BonusText b in Global.instance.bonusShelf)
             if (b.bonusKind == kind)
             {
-                b.UpdateText(text);
+                b.UpdateText(bonusText);
                 return;
             }
 
         //если ранее не было - создать новый
         BonusText bonus = Global.instance.FreeBonusText();
-        bonus.Appear(text);     
+        bonus.Appear(bonusText);     
         bonus.bonusKind = kind;
     }
 
@@ -2456,17 +2452,17 @@ public class MotoControl : MonoBehaviour {
         if (trick.anim == "")   //ДЛЯ СИМВОЛИЧЕСКИХ ТРЮКОВ (вилли)
         {
             //проверка поднятого и опущенного колеса
-            int wheelB = 0;
-            if (wheelBTouch) wheelB = 1; else wheelB = -1;
-            if (trick.condWheelBInTouch != 0 && trick.condWheelBInTouch != wheelB)
+            int wheelBInTouch = 0;
+            if (wheelBTouch) wheelBInTouch = 1; else wheelBInTouch = -1;
+            if (trick.condWheelBInTouch != 0 && trick.condWheelBInTouch != wheelBInTouch)
             {
                 CancelTrick(trick);
                 return;
             }
 
-            int wheelF = 0;
-            if (wheelFTouch) wheelF = 1; else wheelF = -1;
-            if (trick.condWheelFInTouch != 0 && trick.condWheelFInTouch != wheelF)
+            int wheelFInTouch = 0;
+            if (wheelFTouch) wheelFInTouch = 1; else wheelFInTouch = -1;
+            if (trick.condWheelFInTouch != 0 && trick.condWheelFInTouch != wheelFInTouch)
             {
                 CancelTrick(trick);
                 return;
@@ -2631,17 +2627,17 @@ public class MotoControl : MonoBehaviour {
     }
 
     //начисление очков - очки, GUI, зарядка нитро
-    public void AddScore(int _value, bool nitro = true)
+    public void AddScore(int points, bool giveNitro = true)
     {
-        score += _value * 10;               //очки за трюки и прыжки
-        addScore += _value;             //сумма очков за последнюю секунду
+        score += points * 10;               //очки за трюки и прыжки
+        addScore += points;             //сумма очков за последнюю секунду
         addScoreTimer = 1;
         txtAddScore.SetText("+ " + (addScore * 10).ToString());
         txtAddScore.AnimColor(Color.white, 0.2f);
 
-        if (nitro)
+        if (giveNitro)
         {
-            nitroAmount += _value / 100f;       //зарядка нитро
+            nitroAmount += points / 100f;       //зарядка нитро
             rider.PlayGotNitroSound();
             ShowWhitening(0.5f);
         }
@@ -2677,7 +2673,6 @@ public class MotoControl : MonoBehaviour {
 
         if (pointsGained)
         {
-            int jScore = 0;
             if (perfLand)
                 AddBonus("Perfect landing!", 20);
 
