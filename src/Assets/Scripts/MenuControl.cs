@@ -456,7 +456,7 @@ public class MenuControl : MonoBehaviour
             string text = "[f2d301]$" + a.score.ToString() + "[-] " + a.name;
             GameObject clone = Instantiate(b) as GameObject;
             clone.name = "challengeClone";
-            clone.gameObject.SetActiveRecursively(true);
+            clone.SetActiveRecursively(true);
             clone.transform.parent = b.transform.parent;
             clone.transform.localPosition = b.transform.localPosition;
             if (!first)
@@ -1356,11 +1356,11 @@ public class MenuControl : MonoBehaviour
 
 
         GameObject.Find("lbTrackChallengesTitle").GetComponent<UILabel>().text = "Challenges";
-        string tch = "";
+        string challengesText = "";
         foreach (Ach a in Global.instance.curLevel.achs)
-            tch = tch + "[f2d301]$" + a.score.ToString() + "[-] " + a.name + "\n\n";
+            challengesText = challengesText + "[f2d301]$" + a.score.ToString() + "[-] " + a.name + "\n\n";
 
-        GameObject.Find("lbTrackChallenges").GetComponent<UILabel>().text = tch;
+        GameObject.Find("lbTrackChallenges").GetComponent<UILabel>().text = challengesText;
 
         GameObject.Find("spChallengeDot1").GetComponent<UISprite>().enabled = !Global.instance.curLevel.achs[0].done;
         GameObject.Find("spChallengeDot2").GetComponent<UISprite>().enabled = !Global.instance.curLevel.achs[1].done;
@@ -1434,12 +1434,11 @@ public class MenuControl : MonoBehaviour
                 }
             }
 
-        int numTricks = 0;
-        for (int t = 1; t <= 3; t++)
+        for (int tier = 1; tier <= 3; tier++)
         {
             GameObject gTier = Instantiate(Resources.Load("sideBarTitle"), Vector3.zero, Quaternion.identity) as GameObject;
             string sTier = "???";
-            switch (t)
+            switch (tier)
             {
                 case 1:
                     sTier = "Basic";
@@ -1457,7 +1456,7 @@ public class MenuControl : MonoBehaviour
             for (int i = 0; i < Global.instance.riderPrefab.tricks.Length; i++)
             {
                 Trick trick = Global.instance.riderPrefab.tricks[i];
-                if (trick.tier != t)
+                if (trick.tier != tier)
                     continue;
                 if (!trick.inMenu)
                     continue;
@@ -1487,7 +1486,6 @@ public class MenuControl : MonoBehaviour
                     gTrick.GetComponent<UIAdvButton>().SetSelected(true);
 
                 AddSideBarItem(gTrick.transform, 75);
-                numTricks++;
             }
         }
 
@@ -1607,30 +1605,27 @@ public class MenuControl : MonoBehaviour
 
         GameObject.Find("lbSideBarTitle").GetComponent<UILabel>().text = "Select Bike";
 
-        int numBikes = 0;
-        foreach (MotoControl o in Global.instance.bikes)
+        foreach (MotoControl bike in Global.instance.bikes)
         {
             GameObject g = Instantiate(Resources.Load("sideBarBike"), Vector3.zero, Quaternion.identity) as GameObject;
             g.GetComponent<UIDragPanelContents>().draggablePanel = sideBar.GetComponent<UIDraggablePanel>();
 
-            if (o.isOwned)
-                g.transform.FindChild("lbText").GetComponent<UILabel>().text = o.text;
+            if (bike.isOwned)
+                g.transform.FindChild("lbText").GetComponent<UILabel>().text = bike.text;
             else
-                g.transform.FindChild("lbText").GetComponent<UILabel>().text = o.text + "\n$" + o.cost.ToString();
-            g.transform.FindChild("spPic").GetComponent<UISprite>().spriteName = o.bikeModel.name;
+                g.transform.FindChild("lbText").GetComponent<UILabel>().text = bike.text + "\n$" + bike.cost.ToString();
+            g.transform.FindChild("spPic").GetComponent<UISprite>().spriteName = bike.bikeModel.name;
             g.GetComponent<UIAdvButton>().buttonAction = "SelectBike";
-            g.GetComponent<UIAdvButton>().obj = o;
-            if (o.newBike)
+            g.GetComponent<UIAdvButton>().obj = bike;
+            if (bike.newBike)
                 g.GetComponent<UIAdvButton>().SetNew(true);
             g.GetComponent<UIAdvButton>().selectorGroup = 1;
-            if (o.isLocked)
+            if (bike.isLocked)
                 g.GetComponent<UIAdvButton>().SetLocked(true);
-            if (Global.instance.curBike == o)
+            if (Global.instance.curBike == bike)
                 g.GetComponent<UIAdvButton>().SetSelected(true);
 
             AddSideBarItem(g.transform, 75);
-
-            numBikes++;
         }
     }
 
