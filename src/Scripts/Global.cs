@@ -216,15 +216,15 @@ public class Global : MonoBehaviour {
 			SyncB (k + "new", ref t.newTrick);
 		}
 		for (int i = 0; i < levels.Length; i++){
-			Level v = levels[i];
+			Level level = levels[i];
 			string k = "level" + i + ".";
-			SyncB (k + "locked", ref v.isLocked);
-			SyncB (k + "new", ref v.newLevel);
-			SyncI (k + "recordPlace", ref v.recordPlace);
-			SyncF (k + "recordTime", ref v.recordTime);
-			SyncI (k + "recordScore", ref v.recordScore);
-			for (int j = 0; j < v.achs.Length; j++)
-				SyncB (k + "ach" + j, ref v.achs[j].done);
+			SyncB (k + "locked", ref level.isLocked);
+			SyncB (k + "new", ref level.newLevel);
+			SyncI (k + "recordPlace", ref level.recordPlace);
+			SyncF (k + "recordTime", ref level.recordTime);
+			SyncI (k + "recordScore", ref level.recordScore);
+			for (int j = 0; j < level.achs.Length; j++)
+				SyncB (k + "ach" + j, ref level.achs[j].done);
 		}
 	}
 

@@ -313,18 +313,18 @@ public class Rider : MonoBehaviour
         else
         {
             //Saving IK influenced arms to blend with them
-            Quaternion la1 = armR1.localRotation;
-            Quaternion la2 = armR2.localRotation;
-            Quaternion lba1 = armL1.localRotation;
-            Quaternion lba2 = armL2.localRotation;
+            Quaternion armR1Rot = armR1.localRotation;
+            Quaternion armR2Rot = armR2.localRotation;
+            Quaternion armL1Rot = armL1.localRotation;
+            Quaternion armL2Rot = armL2.localRotation;
             //Apply IK
             ikSolverArmR.Solve();
             ikSolverArmL.Solve();
             //Blend bones with previous rotations
-            armL1.localRotation = Quaternion.Slerp(lba1, armL1.localRotation, ikWeightArms);
-            armL2.localRotation = Quaternion.Slerp(lba2, armL2.localRotation, ikWeightArms);
-            armR1.localRotation = Quaternion.Slerp(la1, armR1.localRotation, ikWeightArms);
-            armR2.localRotation = Quaternion.Slerp(la2, armR2.localRotation, ikWeightArms);
+            armL1.localRotation = Quaternion.Slerp(armL1Rot, armL1.localRotation, ikWeightArms);
+            armL2.localRotation = Quaternion.Slerp(armL2Rot, armL2.localRotation, ikWeightArms);
+            armR1.localRotation = Quaternion.Slerp(armR1Rot, armR1.localRotation, ikWeightArms);
+            armR2.localRotation = Quaternion.Slerp(armR2Rot, armR2.localRotation, ikWeightArms);
 
         }
 
@@ -344,18 +344,18 @@ public class Rider : MonoBehaviour
         }
         else
         {
-            Quaternion lll1 = legL1.localRotation;
-            Quaternion lll2 = legL2.localRotation;
-            Quaternion lrl1 = legR1.localRotation;
-            Quaternion lrl2 = legR2.localRotation;
+            Quaternion legL1Rot = legL1.localRotation;
+            Quaternion legL2Rot = legL2.localRotation;
+            Quaternion legR1Rot = legR1.localRotation;
+            Quaternion legR2Rot = legR2.localRotation;
 
             ikSolverLegR.Solve();
             ikSolverLegL.Solve();
 
-            legL1.localRotation = Quaternion.Slerp(lll1, legL1.localRotation, ikWeightLegs);
-            legL2.localRotation = Quaternion.Slerp(lll2, legL2.localRotation, ikWeightLegs);
-            legR1.localRotation = Quaternion.Slerp(lrl1, legR1.localRotation, ikWeightLegs);
-            legR2.localRotation = Quaternion.Slerp(lrl2, legR2.localRotation, ikWeightLegs);
+            legL1.localRotation = Quaternion.Slerp(legL1Rot, legL1.localRotation, ikWeightLegs);
+            legL2.localRotation = Quaternion.Slerp(legL2Rot, legL2.localRotation, ikWeightLegs);
+            legR1.localRotation = Quaternion.Slerp(legR1Rot, legR1.localRotation, ikWeightLegs);
+            legR2.localRotation = Quaternion.Slerp(legR2Rot, legR2.localRotation, ikWeightLegs);
 
 
 
