@@ -18,15 +18,15 @@ public class MeshVertexColoring : MonoBehaviour
         // make a combined version of our mesh
         // if you have multiple meshes, use CombineInstances
         // for each of them, then assign the result to a new mesh
-        Mesh mesh2 = new Mesh();
+        Mesh combinedMesh = new Mesh();
         CombineInstance[] ci = new CombineInstance[1];
         ci[0].mesh = mesh;
         ci[0].transform = transform.localToWorldMatrix;
-        mesh2.CombineMeshes(ci, false, false);
+        combinedMesh.CombineMeshes(ci, false, false);
 
         // get the colors from the mesh so we
         // can modify them
-        Color[] colors = mesh2.colors;
+        Color[] colors = combinedMesh.colors;
         for (int i = 0; i < colors.Length; i++)
         {
             bool firstProc = colors[i].b < 0.1f;
@@ -49,16 +49,16 @@ public class MeshVertexColoring : MonoBehaviour
 
             if (bakeLight && firstProc)
             {
-                float litterAmount = Mathf.Abs(Vector3.Dot(sun.transform.forward, -transform.TransformDirection(mesh2.normals[i])));
-                colors[i] *= litterAmount * sun.color;
+                float lightAmount = Mathf.Abs(Vector3.Dot(sun.transform.forward, -transform.TransformDirection(combinedMesh.normals[i])));
+                colors[i] *= lightAmount * sun.color;
             }
         }
 
         // assign the array of colors to the Mesh.
-        mesh2.colors = colors;
+        combinedMesh.colors = colors;
 
         // assign the new mesh to our SkinnedMeshRenderer
-        GetComponent<SkinnedMeshRenderer>().sharedMesh = mesh2;
+        GetComponent<SkinnedMeshRenderer>().sharedMesh = combinedMesh;
     }
 
 	// AO returns a value between 0 and 1 which 

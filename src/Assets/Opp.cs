@@ -142,10 +142,10 @@ public class Opp : MonoBehaviour
 	void Update () 
 	{
 		viewportPos = Camera.main.WorldToViewportPoint( body.position );
-		bool onScreen1 = ( viewportPos.x > -0.1f ) && ( viewportPos.x < 1.1f ) && ( viewportPos.y > -0.1f ) && ( viewportPos.y < 1.1f );
-		Vector3 viewportPos2 = Camera.main.WorldToViewportPoint( riderRoot.position );
-		bool onScreen2 = ( viewportPos2.x > -0.1f ) && ( viewportPos2.x < 1.1f ) && ( viewportPos2.y > -0.1f ) && ( viewportPos2.y < 1.1f );
-		isOnScreen = onScreen1 || onScreen2;
+		bool bodyOnScreen = ( viewportPos.x > -0.1f ) && ( viewportPos.x < 1.1f ) && ( viewportPos.y > -0.1f ) && ( viewportPos.y < 1.1f );
+		Vector3 riderViewportPos = Camera.main.WorldToViewportPoint( riderRoot.position );
+		bool riderOnScreen = ( riderViewportPos.x > -0.1f ) && ( riderViewportPos.x < 1.1f ) && ( riderViewportPos.y > -0.1f ) && ( riderViewportPos.y < 1.1f );
+		isOnScreen = bodyOnScreen || riderOnScreen;
 		isAhead = body.position.x > moto.bodyTransform.position.x;
 		distToPlayer = Vector3.Distance( body.position, moto.bodyTransform.position );
 		trackDistToPlayer = riderRoot.position.x - moto.bodyTransform.position.x;

@@ -78,9 +78,9 @@ public class Replay : MonoBehaviour
 	
 	public float timeScale = 1.0f;
 	
-	public void SetOppTransformInterPos( Transform transform, RBKey key1, RBKey key2, float koeff ) {
-		transform.position = Vector3.Lerp( key1.pos, key2.pos, koeff );
-		transform.rotation = Quaternion.Lerp( key1.rot, key2.rot, koeff );
+	public void SetOppTransformInterPos( Transform part, RBKey key1, RBKey key2, float koeff ) {
+		part.position = Vector3.Lerp( key1.pos, key2.pos, koeff );
+		part.rotation = Quaternion.Lerp( key1.rot, key2.rot, koeff );
 	}
 	
 	public void Step( float deltaTime, float interval ) {

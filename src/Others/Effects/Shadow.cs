@@ -18,8 +18,8 @@ public class Shadow : MonoBehaviour {
         
         renderer.enabled = false;
         RaycastHit hit;
-        int layer = 1 << 11;
-        if (Physics.Raycast(caster.position, -Vector3.up, out hit, 3, layer))
+        int layerMask = 1 << 11;
+        if (Physics.Raycast(caster.position, -Vector3.up, out hit, 3, layerMask))
         {
             transform.position = hit.point + hit.normal * 0.03f;
             transform.up = Vector3.forward;

@@ -39,8 +39,8 @@ public class TrackGenerator : MonoBehaviour {
         float length = obj.GetComponent <TrackObject>().length;
         obj.GetComponent <TrackObject>().enabled = false;
 
-        GameObject newly = Instantiate (obj, new Vector3 (lastPos + length * scaleCoeff * 0.5f, 0, 0), Quaternion.identity) as GameObject;
-        newly.transform.localScale = new Vector3 (newly.transform.localScale.x * scaleCoeff, newly.transform.localScale.y, 5);
+        GameObject piece = Instantiate (obj, new Vector3 (lastPos + length * scaleCoeff * 0.5f, 0, 0), Quaternion.identity) as GameObject;
+        piece.transform.localScale = new Vector3 (piece.transform.localScale.x * scaleCoeff, piece.transform.localScale.y, 5);
         
         lastPos += (length - 0.1f) * scaleCoeff;
     }

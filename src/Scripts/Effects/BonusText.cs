@@ -117,11 +117,11 @@ public class BonusText : MonoBehaviour {
     }
     public void UpdateShelf (){
         float curY = upOffset;
-        foreach (BonusText _text in shelf){
-            _text.curUpOffset = curY;
+        foreach (BonusText shelved in shelf){
+            shelved.curUpOffset = curY;
             switch (kind){
-                case BonusTextKinds.btTrick: _text.GetComponent <Tween>().MoveTo (new Vector3 (leftOffset, -_text.curUpOffset, 0), 0.25f); break;
-                case BonusTextKinds.btBonus: _text.GetComponent <Tween>().MoveTo (new Vector3 (-leftOffset, -_text.curUpOffset, 0), 0.25f); break;
+                case BonusTextKinds.btTrick: shelved.GetComponent <Tween>().MoveTo (new Vector3 (leftOffset, -shelved.curUpOffset, 0), 0.25f); break;
+                case BonusTextKinds.btBonus: shelved.GetComponent <Tween>().MoveTo (new Vector3 (-leftOffset, -shelved.curUpOffset, 0), 0.25f); break;
             }
             curY += shelfOffset;
         }

@@ -30,7 +30,7 @@ public class Tween : MonoBehaviour {
 	private float					fadeTime;
 	private float					fadeFrom;
 	private float					alpha = 1;
-	private Dictionary<UIWidget, float>	full = new Dictionary<UIWidget, float> ();	//альфа виджетов у показанной панели
+	private Dictionary<UIWidget, float>	fullAlpha = new Dictionary<UIWidget, float> ();	//альфа виджетов у показанной панели
 
 	void Init (){
 		if (inited)
@@ -158,9 +158,9 @@ public class Tween : MonoBehaviour {
 	void SetAlpha (float a){
 		foreach (UIWidget w in GetComponentsInChildren <UIWidget>()){
 			Color c = w.color;
-			if (alpha >= 1 || !full.ContainsKey (w))
-				full [w] = alpha >= 1 ? c.a : 1;	//впервые видна на гаснущей панели (копия): полная
-			c.a = full [w] * a;
+			if (alpha >= 1 || !fullAlpha.ContainsKey (w))
+				fullAlpha [w] = alpha >= 1 ? c.a : 1;	//впервые видна на гаснущей панели (копия): полная
+			c.a = fullAlpha [w] * a;
 			w.color = c;
 		}
 		alpha = a;
