@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 20–24: the track and effects components where the example's scenes place them (every track's scenery, the
+// The track and effects components where the example's scenes place them (every track's scenery, the
 // bikes, the Jet, the menu's side bar, the loading scene's cursor, the generated Random Sprint), run from the start
 // and checked by their effect.
 public class ComponentTests {
@@ -36,7 +36,7 @@ public class ComponentTests {
 
 	static void Near (Color a, Color b){ Assert.True (Mathf.Abs (a.r - b.r) + Mathf.Abs (a.g - b.g) + Mathf.Abs (a.b - b.b) < 0.01f, a.r + "," + a.g + "," + a.b); }
 
-	// ---- 20. generated track and looping sections
+	// ---- generated track and looping sections
 
 	[Fact]
 	public void RandomSprintIsLaidEndToEndRespawnsAtItsCheckpointsAndFinishesPastItsEnd (){
@@ -93,7 +93,7 @@ public class ComponentTests {
 		Assert.False (moto.lapPassed);
 	}
 
-	// ---- 21. scenery
+	// ---- scenery
 
 	[Fact]
 	public void TrackSceneryFollowsCameraBikeAndTime (){
@@ -144,7 +144,7 @@ public class ComponentTests {
 		Assert.Equal (Global.menuControl.scrollPanel.localPosition.y, bg.localPosition.y);
 	}
 
-	// ---- 22. particles
+	// ---- particles
 
 	// every particle's size within [min, max], and not all of one size
 	static void Sizes (string emitter, float min, float max){
@@ -210,7 +210,7 @@ public class ComponentTests {
 		Assert.True (pulled > 0);
 	}
 
-	// ---- 23. bike parts
+	// ---- bike parts
 
 	static float Shake (MotoControl moto){ return (Camera.main.transform.position - moto.cameraControl.camPos).magnitude; }
 
@@ -365,7 +365,7 @@ public class ComponentTests {
 		Assert.Equal (head, Mathf.DeltaAngle (0, Global.rider.head.localEulerAngles.z) - shake, 0);
 	}
 
-	// ---- 24. mesh vertex colouring
+	// ---- mesh vertex colouring
 
 	// a rival's bike painted by its marks (red colour 1, green colour 2, blue the rims, others white), the sun
 	// (turned 60 degrees down) baked into all but the rims by how square it falls on each vertex's normal

@@ -3,7 +3,7 @@ using System.Text;
 using UnityEngine;
 using Xunit;
 
-// The menu scene's jobs: screens, track select, garage, bike looks, rider, options, progress.
+// The menu scene: screens, track select, garage, bike looks, rider, options, progress.
 public class MenuTests {
 	static Global G { get { return Global.instance; } }
 	static MenuControl M { get { return Global.menuControl; } }
@@ -55,7 +55,6 @@ public class MenuTests {
 		return n;
 	}
 
-	// job 2
 	[Fact]
 	public void ScreensOpenTheirPanelsFlyTheCameraAndBackReturns (){
 		Track (P (), "click butBikeMenu", "wait 0.5");
@@ -86,7 +85,6 @@ public class MenuTests {
 		Assert.True (M.twMainMenuDown.gameObject.active && !M.twHelpSideBar.gameObject.active);
 	}
 
-	// job 3
 	[Fact]
 	public void TrackSelectListsTiersAndFillsTheInfo (){
 		string s = Track (P ("level2.locked", 0, "level2.new", 1, "level0.recordPlace", 2), "click Dusty Cross", "wait 0.2", "show");
@@ -123,7 +121,6 @@ public class MenuTests {
 		Assert.Equal ("award_gold_thumbnail", Sp (Item ("Dusty Cross"), "spWin").spriteName);
 	}
 
-	// job 4
 	[Fact]
 	public void GarageBuysABikeAndUpgrades (){
 		string s = Track (P ("money", 2000), "click butBikeMenu", "wait 0.5", "click Hornet 250", "wait 0.5", "show");
@@ -177,7 +174,6 @@ public class MenuTests {
 		Assert.Equal ("Rookie 125", G.curBike.text);
 	}
 
-	// job 5
 	[Fact]
 	public void BikeLooksRepaintTheBikeOnTheStand (){
 		Track (P ("bike0.paintUnlocked", 1, "bike0.rimsUnlocked", 1), "click butBikeMenu", "wait 0.5");
@@ -207,7 +203,6 @@ public class MenuTests {
 		Assert.Contains (key + "\ti\t" + first + "\n", Saved ());
 	}
 
-	// job 6
 	[Fact]
 	public void RiderLearnsTricksBuysKitAndRepaints (){
 		string s = Track (P ("money", 3000, "opRiderArmor", 0), "click butRiderMenu", "wait 0.5", "show");
@@ -239,7 +234,6 @@ public class MenuTests {
 		Assert.Equal (button == "styleRider" ? G.riderColors[0] : G.armorColors[0], Go (mesh).renderer.material.color);
 	}
 
-	// job 7
 	[Fact]
 	public void OptionsSetApplyHighlightAndSave (){
 		Boot ();
@@ -297,7 +291,6 @@ public class MenuTests {
 		Assert.False (G.levels[1].achs[0].done);
 	}
 
-	// job 8
 	[Fact]
 	public void ProgressComesBackOnTheNextStart (){
 		Track (P ("money", 2500), "click butBikeMenu", "wait 0.5", "click Hornet 250", "wait 0.2", "click buyBike", "click styleColor1", "click butMenuBack", "wait 0.5",

@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Race modes and systems (jobs 14-19): rivals and replays, challenges, freestyle, tutorial, pause, keys and cheats.
+// Race modes and systems: rivals and replays, challenges, freestyle, tutorial, pause, keys and cheats.
 public class ModeTests {
 	static Global G { get { return Global.instance; } }
 	static MotoControl Moto { get { return Global.moto; } }
@@ -48,7 +48,6 @@ public class ModeTests {
 		return d;
 	}
 
-	// job 14
 	[Fact]
 	public void FinishedRideRidesAsARivalOnTheNextStart (){
 		Boot (Played);
@@ -114,7 +113,6 @@ public class ModeTests {
 		Assert.Equal (scale, r.timeScale, 3);
 	}
 
-	// job 15
 	[Fact]
 	public void ChallengesPopUpQueuedAreTickedAndPaid (){
 		Boot (Played);
@@ -160,7 +158,6 @@ public class ModeTests {
 			Assert.DoesNotContain ("Award : $", Game.Run ("wait 3.5", "show"));	// popped once
 	}
 
-	// job 16
 	[Fact]
 	public void FreestyleRunsThreeTimesAgainstTheRivalsScore (){
 		Boot (BigAirOpen);
@@ -211,7 +208,6 @@ public class ModeTests {
 		Assert.Equal (1, G.trickRun);
 	}
 
-	// job 17
 	[Fact]
 	public void TutorialGivesEachTaskCompletesFailsAndSkips (){
 		Game.Boot ();
@@ -260,7 +256,6 @@ public class ModeTests {
 		Assert.DoesNotContain ("Press fire before the jump", s);
 	}
 
-	// job 18
 	[Fact]
 	public void PauseFreezesShowsChallengesAndTrickBookResumesRestartsExits (){
 		Boot (Played);
@@ -297,7 +292,6 @@ public class ModeTests {
 		Assert.False (G.paused);
 	}
 
-	// job 19
 	[Fact]
 	public void RestartKeyAndTheCheats (){
 		Boot (Played);
