@@ -38,8 +38,7 @@ public static partial class Program {
 		Scene ("loading", Loading);
 		Scene ("newMenu", Menu);
 		foreach (string kind in new[] { "cross", "freestyle", "tutorial", "sprint" }){
-			string k = kind;
-			Scene (k, () => Track (k));
+			Scene (kind, () => Track (kind));
 		}
 		Engine.LoadLevel ("loading");
 	}
@@ -54,10 +53,10 @@ public static partial class Program {
 	//   click what | hover what   (an object's name, or the text its label shows)
 	//   move dx dy (the player's bike, a metre a frame) | show | show name (an object by name)
 	public static string Exec (string command){
-		string[] a = command.Trim ().Split ((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
-		string arg = a.Length > 1 ? a[1].Trim () : "";
-		string[] n = arg.Split ((char[])null, StringSplitOptions.RemoveEmptyEntries);
-		switch (a.Length > 0 ? a[0] : ""){
+		string[] parts = command.Trim ().Split ((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
+		string arg = parts.Length > 1 ? parts[1].Trim () : "";
+		string[] words = arg.Split ((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		switch (parts.Length > 0 ? parts[0] : ""){
 			case "wait": Engine.Run (F (arg)); return "";
 			case "press":
 				Engine.SetButton (arg, true);
@@ -66,19 +65,19 @@ public static partial class Program {
 				return "";
 			case "hold": Engine.SetButton (arg, true); return "";
 			case "release": Engine.SetButton (arg, false); return "";
-			case "axis": Engine.SetAxis (n[0], F (n[1])); return "";
-			case "mouse": Engine.SetMouse (F (n[0]), F (n[1])); return "";
+			case "axis": Engine.SetAxis (words[0], F (words[1])); return "";
+			case "mouse": Engine.SetMouse (F (words[0]), F (words[1])); return "";
 			case "click":
 			case "hover":
 				GameObject g = Target (arg);
 				if (!g)
 					return "no object: " + arg + "\n";
-				if (a[0] == "click")
+				if (parts[0] == "click")
 					g.SendMessage ("OnClick", null, SendMessageOptions.DontRequireReceiver);
 				else
 					g.SendMessage ("OnHover", true, SendMessageOptions.DontRequireReceiver);
 				return "";
-			case "move": return Move (new Vector3 (F (n[0]), F (n[1]), 0));
+			case "move": return Move (new Vector3 (F (words[0]), F (words[1]), 0));
 			case "show": return arg == "" ? Show () : Describe (arg);
 		}
 		return "unknown command: " + command + "\n";

@@ -11,7 +11,7 @@ namespace UnityEngine {
 		static bool dirty;
 
 		// one key a line: name, tab, i or f, tab, value
-		static Dictionary<string, object> D {
+		static Dictionary<string, object> Loaded {
 			get {
 				if (data != null) return data;
 				data = new Dictionary<string, object> ();
@@ -27,24 +27,24 @@ namespace UnityEngine {
 
 		public static int GetInt (string key, int defaultValue){
 			object v;
-			return D.TryGetValue (key, out v) && v is int ? (int)v : defaultValue;
+			return Loaded.TryGetValue (key, out v) && v is int ? (int)v : defaultValue;
 		}
 		public static float GetFloat (string key, float defaultValue){
 			object v;
-			return D.TryGetValue (key, out v) && v is float ? (float)v : defaultValue;
+			return Loaded.TryGetValue (key, out v) && v is float ? (float)v : defaultValue;
 		}
 		public static void SetInt (string key, int value){
-			D[key] = value;
+			Loaded[key] = value;
 			dirty = true;
 		}
 		public static void SetFloat (string key, float value){
-			D[key] = value;
+			Loaded[key] = value;
 			dirty = true;
 		}
 
 		public static void Save (){
 			StringBuilder s = new StringBuilder ();
-			foreach (KeyValuePair<string, object> kv in D)
+			foreach (KeyValuePair<string, object> kv in Loaded)
 				s.Append (kv.Key).Append (kv.Value is int ? "\ti\t" : "\tf\t")
 					.Append (kv.Value is int ? ((int)kv.Value).ToString (CultureInfo.InvariantCulture) : ((float)kv.Value).ToString ("R", CultureInfo.InvariantCulture)).Append ('\n');
 			File.WriteAllText (file, s.ToString ());

@@ -89,7 +89,7 @@ namespace UnityEngine {
 		}
 
 		static Vector3 Mul (Vector3 a, Vector3 b){ return new Vector3 (a.x * b.x, a.y * b.y, a.z * b.z); }
-		static Vector3 Div (Vector3 a, Vector3 b){ return new Vector3 (D (a.x, b.x), D (a.y, b.y), D (a.z, b.z)); }
-		static float D (float a, float b){ return b == 0 ? 0 : a / b; }
+		static Vector3 Div (Vector3 a, Vector3 b){ return new Vector3 (SafeDiv (a.x, b.x), SafeDiv (a.y, b.y), SafeDiv (a.z, b.z)); }
+		static float SafeDiv (float a, float b){ return b == 0 ? 0 : a / b; }
 	}
 }
